@@ -3,9 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Windows.Forms;
 
-using TIUtil = GaldaRo.Utilities;
-using Application = GaldaRo.Application;
-using Version = GaldaRo.Version;
 using MsgBox = GaldaRo.MsgBox;
 
 namespace BTool

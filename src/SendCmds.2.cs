@@ -4,7 +4,6 @@ using System.Linq;
 using System.IO;
 using System.Windows.Forms;
 using GaldaRo;
-using BTool.Util;
 using BTool.Forms;
 using HCICmds.GAP;
 using HCICmds.GATT;

@@ -1,4 +1,6 @@
 using HCICmds;
+using HCI = HCICmds.HCI;
+using MISC = HCICmds.MISC;
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -13,19 +15,9 @@ namespace BTool
     /// Turns command objects into parameter bytes, adds the message header and queues the result
     /// for the transmit thread. Entry errors are shown to the user and make Send return false.
     /// </summary>
-    public class SendCmds
+    public partial class SendCmds
     {
         //***** Globals *****
-        private const string moduleName = "SendCmds";
-        /// <summary>
-        /// Optional. Every use is null-checked, and the message box is shown whether or not it is
-        /// set.
-        /// </summary>
-        public BTool.Forms.DeviceForm.DisplayMsgDelegate DisplayMsgCallback;
-        private BTool.Forms.DeviceForm devForm;
-        private MsgBox msgBox;
-        private DataUtils dataUtils;
-        private DeviceFormUtils devUtils;
         //*****
         //***** LE Enhanced Receiver Test Command *****
         public delegate void SendCmdResult(bool result, string cmdName);

@@ -10,11 +10,6 @@ using System.IO.Ports;
 using System.Windows.Forms;
 
 using BTool.Properties;
-using TI.BLE.API;
-using TI.BLE.Stack;
-using TI.BLE.Util;
-using TI.BLE.SPI;
-using TI.Transport;
 using HCICmds;
 using HCICmds.HCIExt;
 using HCICmds.L2CAP;

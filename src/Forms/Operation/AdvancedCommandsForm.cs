@@ -1,7 +1,6 @@
 using System;
 using System.Windows.Forms;
 
-using Common;
 using GaldaRo;
 
 namespace BTool.Forms.Operation
