@@ -16,6 +16,7 @@ namespace BTool
 
         public TxDataOutThread txDataOut;
         public RxDataInThread rxDataIn;
+        public RspDataIn rspDataIn = new RspDataIn();
 
         public ThreadMgr(Forms.DeviceForm deviceForm, Stream port)
         {
@@ -229,9 +230,18 @@ namespace BTool
         {
             byte eventCode = rxDataIn.eventOpCode > 0xFF ? VendorEvent : (byte)rxDataIn.eventOpCode;
             byte[] packet = new byte[] { rxDataIn.packetType, eventCode, (byte)rxDataIn.length }.Concat(rxDataIn.data).ToArray();
-            devForm.DisplayMsg(SharedAppObjs.MsgType.RxDump, "<Rx> Event 0x" + rxDataIn.eventOpCode.ToString("X4") +
-                (rxDataIn.cmdOpCode != 0 ? " for 0x" + rxDataIn.cmdOpCode.ToString("X4") : string.Empty) +
+            HCIReplies hciReplies = HCIReplies.Decode(rxDataIn);
+            devForm.DisplayMsg(SharedAppObjs.MsgType.RxDump, "<Rx> " + hciReplies +
                 Environment.NewLine + " Dump(Rx): " + ThreadMgr.DumpBytes(packet));
+            try
+            {
+                devForm.ProcessHciReplies(hciReplies);
+            }
+            catch (Exception ex)
+            {
+                devForm.DisplayMsg(SharedAppObjs.MsgType.Error, "Receive Processing Failed For Event 0x" + rxDataIn.eventOpCode.ToString("X4") +
+                    Environment.NewLine + ex.Message);
+            }
         }
     }
 }

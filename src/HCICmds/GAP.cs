@@ -322,7 +322,7 @@ namespace HCICmds.GAP
 
     public class GAP_DeviceDiscoveryRequestBle3
     {
-        public string cmdName = "GAP_DeviceDiscoveryRequestBle3";
+        public string cmdName = "GAP_DeviceDiscoveryRequest";
         public ushort opCodeValue = 0xFE04;
         public DiscoveryModes mode { get; set; } = DiscoveryModes.All;
         public EnableDisable activeScan { get; set; } = EnableDisable.Enable;

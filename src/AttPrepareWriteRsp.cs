@@ -1,0 +1,75 @@
+namespace BTool
+{
+    /// <summary>
+    /// Turns an ATT prepare write response, one part of a long or reliable write, into a callback.
+    /// </summary>
+    public class AttPrepareWriteRsp
+    {
+        private const string moduleName = "AttPrepareWriteRsp";
+
+        public struct RspInfo
+        {
+            public bool success;
+            public BTool.HCIReplies.HCI_LE_ExtEvent.Header header;
+            public BTool.HCIReplies.HCI_LE_ExtEvent.ATT_PrepareWriteRsp aTT_PrepareWriteRsp;
+        }
+        public delegate void AttPrepareWriteRspDelegate(RspInfo rspInfo);
+        public AttPrepareWriteRspDelegate AttPrepareWriteRspCallback = null;
+
+        private BTool.RspHandlersUtils rspHdlrsUtils = new BTool.RspHandlersUtils();
+
+        /// <summary>
+        /// SUCCESS and the procedure-complete status give success true. Any other status is logged and
+        /// reported with success false.
+        /// </summary>
+        public bool GetATT_PrepareWriteRsp(HCIReplies hciReplies, ref bool dataFound)
+        {
+            bool retVal = true;
+            dataFound = false;
+
+            if (retVal = rspHdlrsUtils.CheckValidResponse(hciReplies))
+            {
+                HCIReplies.HCI_LE_ExtEvent hciLeExtEvent = hciReplies.hciLeExtEvent;
+                HCIReplies.HCI_LE_ExtEvent.ATT_PrepareWriteRsp aTT_PrepareWriteRsp = hciLeExtEvent.attPrepareWriteRsp;
+                HCIReplies.HCI_LE_ExtEvent.Header header = hciLeExtEvent.header;
+                if (aTT_PrepareWriteRsp != null)
+                {
+                    dataFound = true;
+
+                    switch (header.eventStatus)
+                    {
+                        case BLEEventStatus.SUCCESS:
+                        case BLEEventStatus.PROCEDURECOMPLETE:
+                            SendRspCallback(hciReplies, true);
+                            break;
+                        default:
+                            retVal = rspHdlrsUtils.UnexpectedRspEventStatus(hciReplies, moduleName);
+                            break;
+                    }
+                }
+            }
+            if (!retVal & dataFound)
+            {
+                SendRspCallback(hciReplies, false);
+            }
+            return retVal;
+        }
+
+        private void SendRspCallback(
+            HCIReplies hciReplies,
+            bool success
+            )
+        {
+            if (this.AttPrepareWriteRspCallback != null)
+            {
+                RspInfo rspInfo = new RspInfo();
+
+                rspInfo.success = success;
+                rspInfo.header = hciReplies.hciLeExtEvent.header;
+                rspInfo.aTT_PrepareWriteRsp = hciReplies.hciLeExtEvent.attPrepareWriteRsp;
+
+                AttPrepareWriteRspCallback(rspInfo);
+            }
+        }
+    }
+}
