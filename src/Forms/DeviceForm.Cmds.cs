@@ -1,3 +1,7 @@
+using System.Windows.Forms;
+using BTool.Forms.Operation;
+using GaldaRo;
+
 namespace BTool.Forms
 {
     /// <summary>
@@ -5,6 +9,43 @@ namespace BTool.Forms
     /// </summary>
     public partial class DeviceForm
     {
+        public AdvancedCommandsForm advancedCommandsForm;
+
+        partial void InitAdvancedCommands()
+        {
+            advancedCommandsForm = new AdvancedCommandsForm(this);
+            advancedCommandsForm.DisplayMsgCallback = DisplayMsg;
+            if (SharedObjects.mainWin is FormMain formMain)
+            {
+                advancedCommandsForm.ShowProgressCallback = formMain.ShowProgress;
+            }
+            AddOperationForm("Adv. Commands", advancedCommandsForm);
+        }
+
+        /// <summary>
+        /// Enables or disables the operation tabs other than the selected one, which runs a long
+        /// operation and keeps its own controls.
+        /// </summary>
+        public void SelectedOperationFormEnabled(bool enabled)
+        {
+            if (InvokeRequired)
+            {
+                BeginInvoke(new MethodInvoker(() => SelectedOperationFormEnabled(enabled)));
+                return;
+            }
+            foreach (TabPage tabPage in tcOperations.TabPages)
+            {
+                if (tabPage == tcOperations.SelectedTab)
+                {
+                    continue;
+                }
+                foreach (Control control in tabPage.Controls)
+                {
+                    control.Enabled = enabled;
+                }
+            }
+        }
+
         public HCICmds.ATT.ATT_ErrorRsp ATT_ErrorRsp = new HCICmds.ATT.ATT_ErrorRsp();
         public HCICmds.ATT.ATT_ExchangeMTUReq ATT_ExchangeMTUReq = new HCICmds.ATT.ATT_ExchangeMTUReq();
         public HCICmds.ATT.ATT_ExchangeMTURsp ATT_ExchangeMTURsp = new HCICmds.ATT.ATT_ExchangeMTURsp();
