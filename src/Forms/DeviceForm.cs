@@ -73,7 +73,6 @@ namespace BTool.Forms
         {
             Size = new Size(1000, 680);
             scMain.Dock = DockStyle.Fill;
-            scMain.SplitterDistance = 420;
             scRight.Dock = DockStyle.Fill;
             scRight.Orientation = Orientation.Horizontal;
             scRight.Panel2Collapsed = true;
@@ -86,6 +85,11 @@ namespace BTool.Forms
             scRight.Panel1.Controls.Add(rtbMsgLog);
             Controls.Add(scMain);
             HandleCreated += (s, e) => BeginInvoke(new MethodInvoker(ShowPendingMsgs));
+            Load += (s, e) =>
+            {
+                scMain.SplitterDistance = Math.Max(scMain.Width - 500, scMain.Width / 2);
+                scRight.SplitterDistance = scRight.Height / 2;
+            };
         }
 
         /// <summary>
