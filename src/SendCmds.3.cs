@@ -215,7 +215,7 @@ namespace BTool
                         streamWriter.Write((byte)obj.pairReq_oobDataFlag);
                         streamWriter.Write(GetAuthReqMask((byte)obj.pairReq_authReqBonding, (byte)obj.pairReq_authReqManInTheMiddle, (byte)obj.pairReq_authReqSecureConnections));
                         streamWriter.Write(obj.pairReq_maxEncKeySize);
-                        streamWriter.Write(obj.secReq_keyDist);
+                        streamWriter.Write(obj.pairReq_keyDist);
 
 
                         payload.AddRange(mStream.ToArray());

@@ -407,6 +407,7 @@ namespace HCICmds.GAP
         public EnableDisable pairReq_authReqManInTheMiddle { get; set; } = EnableDisable.Disable;
         public EnableDisable pairReq_authReqSecureConnections { get; set; } = EnableDisable.Disable;
         public byte pairReq_maxEncKeySize { get; set; } = 0x10;
+        public byte pairReq_keyDist { get; set; } = 0x77;
     }
 
     public class GAP_PasskeyUpdate

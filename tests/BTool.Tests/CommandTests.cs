@@ -54,6 +54,27 @@ namespace BTool.Tests
         }
 
         [Fact]
+        public void PairingRequestCarriesItsOwnKeyDistribution()
+        {
+            FakePort port = new FakePort();
+            Forms.DeviceForm devForm = new Forms.DeviceForm("test", port);
+            try
+            {
+                devForm.GAP_Authenticate.secReq_keyDist = 0x11;
+                devForm.GAP_Authenticate.pairReq_keyDist = 0x22;
+                Assert.True(devForm.sendCmds.Send(devForm.GAP_Authenticate));
+                Assert.True(TestSupport.WaitFor(() => port.Written().Length > 4 && port.Written().Length == 4 + port.Written()[3]));
+                byte[] packet = port.Written();
+                Assert.Equal(0x22, packet[packet.Length - 1]);
+                Assert.Equal(0x11, packet[packet.Length - 7]);
+            }
+            finally
+            {
+                devForm.Close();
+            }
+        }
+
+        [Fact]
         public void BadAddressSendsNothing()
         {
             FakePort port = new FakePort();
