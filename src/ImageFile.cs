@@ -120,7 +120,7 @@ namespace BTool
 
             try
             {
-                using (FileStream fsImage = File.OpenWrite(imageFilename))
+                using (FileStream fsImage = File.Create(imageFilename))
                 {
                     using (BinaryWriter bwImage = new BinaryWriter(fsImage))
                     {

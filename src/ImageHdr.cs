@@ -112,11 +112,11 @@ namespace BTool
 
         public enum SegmentType
         {
-            End_Of_Segment = 0xff,
-            Stack_Ram_Boundary_Address = 0x00,
-            Contiguous_Image_Payload = 0x01,
-            Non_Contiguous_Image_Payload = 0x02,
-            Security_Info = 0x03,
+            EndOfSegment = 0xff,
+            BoundaryInfo = 0x00,
+            ContiguousImage = 0x01,
+            NonContiguousImage = 0x02,
+            SecurityImage = 0x03,
             RFU = 0x7e
         }
 
@@ -150,7 +150,7 @@ namespace BTool
         [Serializable()]
         public class SegmentInfo
         {
-            public byte segmentType = (byte)SegmentType.End_Of_Segment;
+            public byte segmentType = (byte)SegmentType.EndOfSegment;
             public uint payloadLength;
             public ushort wirelessTech = 0x0001;
 

@@ -45,19 +45,18 @@ namespace BTool
             bool success
             )
         {
+            RspInfo rspInfo = new RspInfo();
+
+            rspInfo.leSetDataLengthChangeRsp = hciReplies.hCI_LE_GenericReportEvent.hCI_LE_SetLengthChangeEvent;
+
             if (this.LeSetDataLengthChangeRspCallback != null)
             {
-                RspInfo rspInfo = new RspInfo();
-
-                rspInfo.leSetDataLengthChangeRsp = hciReplies.hCI_LE_GenericReportEvent.hCI_LE_SetLengthChangeEvent;
-
                 LeSetDataLengthChangeRspCallback(rspInfo);
-
-                // As with LeSetDataLengthRsp, Callback2 depends on the primary callback being set.
-                if (this.LeSetDataLengthChangeRspCallback2 != null)
-                {
-                    LeSetDataLengthChangeRspCallback2(rspInfo);
-                }
+            }
+            // As with LeSetDataLengthRsp, Callback2 is delivered on its own.
+            if (this.LeSetDataLengthChangeRspCallback2 != null)
+            {
+                LeSetDataLengthChangeRspCallback2(rspInfo);
             }
         }
     }

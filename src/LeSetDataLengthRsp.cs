@@ -56,22 +56,21 @@ namespace BTool
             bool success
             )
         {
-            // Callback2 runs only when the first callback is set. Setting only Callback2 delivers
-            // nothing.
+            // Each callback is delivered on its own, so a download waiting for a new link can
+            // set only Callback2.
+            RspInfo rspInfo = new RspInfo();
+
+            rspInfo.success = success;
+            rspInfo.header = hciReplies.hciCommandCompleteEvent.header;
+            rspInfo.leSetDataLengthRsp = hciReplies.hciCommandCompleteEvent.lE_SetDataLengthRsp;
+
             if (this.LeSetDataLengthRspCallback != null)
             {
-                RspInfo rspInfo = new RspInfo();
-
-                rspInfo.success = success;
-                rspInfo.header = hciReplies.hciCommandCompleteEvent.header;
-                rspInfo.leSetDataLengthRsp = hciReplies.hciCommandCompleteEvent.lE_SetDataLengthRsp;
-
                 LeSetDataLengthRspCallback(rspInfo);
-
-                if (this.LeSetDataLengthRspCallback2 != null)
-                {
-                    LeSetDataLengthRspCallback2(rspInfo);
-                }
+            }
+            if (this.LeSetDataLengthRspCallback2 != null)
+            {
+                LeSetDataLengthRspCallback2(rspInfo);
             }
         }
     }

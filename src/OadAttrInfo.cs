@@ -59,7 +59,7 @@ namespace BTool
             /// <summary>
             /// No security; zero is also the value of a default-initialized field of this type.
             /// </summary>
-            None = 0,
+            NotSecure = 0,
 
             /// <summary>
             /// Secure mode 1.

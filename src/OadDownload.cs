@@ -747,6 +747,14 @@ namespace BTool
             }
             else
             {
+                // The data length response that these stacks report the new link through answers
+                // the request sent once the link is up.
+                devForm.threadMgr.rspDataIn.gapEstablishLinkRsp.GapEstablishLinkRspCallback = (linkRspInfo) =>
+                {
+                    devForm.threadMgr.rspDataIn.gapEstablishLinkRsp.GapEstablishLinkRspCallback = null;
+                    connHandle = linkRspInfo.gapEstablishLink.connHandle;
+                    if (linkRspInfo.success && linkRspInfo.header.eventStatus == BLEEventStatus.SUCCESS) { SendLeSetDataLength(); } else { Stop(); }
+                };
                 if (devForm.pastPairingInfo.TryGetValue(connectInfo.bDA, out var pairingInfo))
                 {
                     devForm.threadMgr.rspDataIn.leSetDataLengthRsp.LeSetDataLengthRspCallback2 = (rspInfo) =>
@@ -1431,7 +1439,7 @@ namespace BTool
 
                         switch (cmdId)
                         {
-                            case (byte)ImageControl.CommandType.GetOADBlockSizeRsp:
+                            case (byte)ImageControl.Msg.Rsp.GetOadBlockSizeRsp:
                                 success = imageControlMsgs.GetOadBlockSizeRsp(binFile, ref blockSize);
                                 if (success)
                                 {
@@ -1451,7 +1459,7 @@ namespace BTool
                                 SendImageIdentify();
                                 break;
 
-                            case (byte)ImageControl.CommandType.SetImageCountRsp:
+                            case (byte)ImageControl.Msg.Rsp.SetImageCountRsp:
                                 byte status = 0;
                                 success = imageControlMsgs.SetImageCountRsp(binFile, ref status);
                                 if (success)
@@ -1469,7 +1477,7 @@ namespace BTool
                                 }
                                 break;
 
-                            case (byte)ImageControl.CommandType.StartOADRsp:
+                            case (byte)ImageControl.Msg.Rsp.StartOadRsp:
                                 uint blockNum = 0;
                                 success = imageControlMsgs.StartOadRsp(binFile, ref blockNum);
                                 if (success)
@@ -1488,7 +1496,7 @@ namespace BTool
                                 }
                                 break;
 
-                            case (byte)ImageControl.CommandType.EnableOADImageRsp:
+                            case (byte)ImageControl.Msg.Rsp.EnableOadImageRsp:
                                 byte status1 = 0;
                                 success = imageControlMsgs.EnableOadImageRsp(binFile, ref status1);
                                 if (success)
@@ -1512,7 +1520,7 @@ namespace BTool
                                 }
                                 break;
 
-                            case (byte)ImageControl.CommandType.CancelOADRsp:
+                            case (byte)ImageControl.Msg.Rsp.CancelOadRsp:
                                 byte status2 = 0;
                                 success = imageControlMsgs.CancelOadRsp(binFile, ref status2);
                                 if (success)
@@ -1522,7 +1530,7 @@ namespace BTool
                                 }
                                 break;
 
-                            case (byte)ImageControl.CommandType.DisableOADImageBlockRsp:
+                            case (byte)ImageControl.Msg.Rsp.DisableOadImageBlockRsp:
                                 byte status3 = 0;
                                 success = imageControlMsgs.DisableOadImageBlockRsp(binFile, ref status3);
                                 if (success)
@@ -1532,12 +1540,12 @@ namespace BTool
                                 }
                                 break;
 
-                            case (byte)ImageControl.CommandType.GetSoftwareVersionRsp:
+                            case (byte)ImageControl.Msg.Rsp.GetSoftwareVersionRsp:
                                 ImageHdr.VersionInfo swiInfo = new ImageHdr.VersionInfo();
                                 success = imageControlMsgs.GetSoftwareVersionRsp(binFile, ref swiInfo);
                                 break;
 
-                            case (byte)ImageControl.CommandType.GetOADImageStatusRsp:
+                            case (byte)ImageControl.Msg.Rsp.GetOadImageStatusRsp:
                                 byte status4 = 0;
                                 success = imageControlMsgs.GetOadImageStatusRsp(binFile, ref status4);
                                 if (success)
@@ -1547,7 +1555,7 @@ namespace BTool
                                 }
                                 break;
 
-                            case (byte)ImageControl.CommandType.GetProfileVersionRsp:
+                            case (byte)ImageControl.Msg.Rsp.GetProfileVersionRsp:
                                 byte version = 0;
                                 success = imageControlMsgs.GetProfileVersionRsp(binFile, ref version);
                                 if (success)
@@ -1557,7 +1565,7 @@ namespace BTool
                                 }
                                 break;
 
-                            case (byte)ImageControl.CommandType.GetDeviceTypeRsp:
+                            case (byte)ImageControl.Msg.Rsp.GetDeviceTypeRsp:
                                 uint deviceType = 0;
                                 success = imageControlMsgs.GetDeviceTypeRsp(binFile, ref deviceType);
                                 if (success)
@@ -1567,12 +1575,12 @@ namespace BTool
                                 }
                                 break;
 
-                            case (byte)ImageControl.CommandType.GetStoredImagesInfoRsp:
+                            case (byte)ImageControl.Msg.Rsp.GetStoredImagesInfoRsp:
                                 ImageControl.GetStoredImagesInfoCmdData siiInfo = new ImageControl.GetStoredImagesInfoCmdData();
                                 success = imageControlMsgs.GetStoredImagesInfoRsp(binFile, ref siiInfo);
                                 break;
 
-                            case (byte)ImageControl.CommandType.ImageBlockWriteRsp:
+                            case (byte)ImageControl.Msg.Rsp.ImageBlockWriteRsp:
                                 byte status5 = 0;
                                 uint reqBlockNum = 0;
                                 success = imageControlMsgs.ImageBlockWriteRsp(binFile, ref status5, ref reqBlockNum);

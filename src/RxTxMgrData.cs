@@ -13,5 +13,7 @@ namespace BTool {
 	public enum ImageType {
 		BIM = 0,
 		MCUBOOT = 1,
+		FORMAT_1 = BIM,
+		TIROV = BIM,
 	}
 }

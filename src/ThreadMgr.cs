@@ -103,7 +103,8 @@ namespace BTool
 
     /// <summary>
     /// Reads the port in its own thread (Mono never raises DataReceived), splits the bytes into
-    /// HCI event packets and hands each one on.
+    /// HCI event packets and hands each one to a second thread that logs it and runs the
+    /// handlers, so a handler that waits does not hold up reading.
     /// </summary>
     public class RxDataInThread
     {
@@ -113,8 +114,10 @@ namespace BTool
         private Forms.DeviceForm devForm;
         private Stream port;
         private Thread thread;
+        private Thread rspThread;
         private volatile bool stop;
         private List<byte> rxBuffer = new List<byte>();
+        private DataQueue<HCIReplies> repliesQ = new DataQueue<HCIReplies>();
 
         public RxDataInThread(Forms.DeviceForm deviceForm, Stream stream)
         {
@@ -126,12 +129,27 @@ namespace BTool
         {
             thread = new Thread(Run) { IsBackground = true, Name = "RxDataIn" };
             thread.Start();
+            rspThread = new Thread(RunReplies) { IsBackground = true, Name = "RspDataIn" };
+            rspThread.Start();
         }
 
         public void Stop()
         {
             stop = true;
             thread?.Join(1000);
+            rspThread?.Join(1000);
+        }
+
+        private void RunReplies()
+        {
+            HCIReplies hciReplies = null;
+            while (!stop)
+            {
+                if (repliesQ.RemoveQHead(ref hciReplies, 100))
+                {
+                    ProcessHciReplies(hciReplies);
+                }
+            }
         }
 
         private void Run()
@@ -162,7 +180,9 @@ namespace BTool
                 }
                 foreach (RxDataIn rxDataIn in Frame(buffer, count))
                 {
-                    ProcessRxDataIn(rxDataIn);
+                    HCIReplies hciReplies = HCIReplies.Decode(rxDataIn);
+                    devForm.ProcessLinkEvent(hciReplies);
+                    repliesQ.AddQTail(hciReplies);
                 }
             }
         }
@@ -226,11 +246,21 @@ namespace BTool
             return rxDataIn;
         }
 
+        /// <summary>
+        /// Handles one packet at once, as the two receive threads do together.
+        /// </summary>
         public void ProcessRxDataIn(RxDataIn rxDataIn)
         {
+            HCIReplies hciReplies = HCIReplies.Decode(rxDataIn);
+            devForm.ProcessLinkEvent(hciReplies);
+            ProcessHciReplies(hciReplies);
+        }
+
+        private void ProcessHciReplies(HCIReplies hciReplies)
+        {
+            RxDataIn rxDataIn = hciReplies.rxDataIn;
             byte eventCode = rxDataIn.eventOpCode > 0xFF ? VendorEvent : (byte)rxDataIn.eventOpCode;
             byte[] packet = new byte[] { rxDataIn.packetType, eventCode, (byte)rxDataIn.length }.Concat(rxDataIn.data).ToArray();
-            HCIReplies hciReplies = HCIReplies.Decode(rxDataIn);
             devForm.DisplayMsg(SharedAppObjs.MsgType.RxDump, "<Rx> " + hciReplies +
                 Environment.NewLine + " Dump(Rx): " + ThreadMgr.DumpBytes(packet));
             try

@@ -3,7 +3,8 @@
 # ioctl shim, links a socat pty pair, runs stubs/device.py on the device side and prints the port
 # that the program opens.
 #   stubs/run.sh                     pair and stand-in in the foreground until Ctrl-C
-#   stubs/run.sh EXE [ARGS...]       also runs LD_PRELOAD=<shim> mono EXE ARGS under $DISPLAY
+#   stubs/run.sh EXE [ARGS...]       also runs LD_PRELOAD=<shim> mono EXE ARGS under $DISPLAY,
+#                                    from the exe's folder
 #   stubs/run.sh --port-only         pair and stand-in in the background, prints the port
 #   stubs/run.sh --stop              stops what --port-only started
 # BTOOL_DEV_DIR (default /tmp/btool-dev) holds the links, the shim, the pids and device.log;
@@ -60,7 +61,10 @@ fi
 trap stop EXIT
 trap 'exit 130' INT TERM
 if [ $# -gt 0 ]; then
-    LD_PRELOAD="$shim" mono "$@"
+    # Started from the exe's folder, where it finds its signing keys.
+    exe=$(cd "$(dirname "$1")" && pwd)/$(basename "$1")
+    shift
+    (cd "$(dirname "$exe")" && LD_PRELOAD="$shim" mono "$exe" "$@")
 else
     wait
 fi

@@ -33,6 +33,7 @@ namespace BTool.Forms
 
         // Implemented by the Discover/Connect part; called for every decoded event.
         partial void DiscoverConnectEvent(HCIReplies hciReplies);
+        partial void OverTheAirDownloadEvent(HCIReplies hciReplies);
 
         /// <summary>
         /// Runs on the receive thread for every received event: the tables first, so that the
@@ -65,6 +66,7 @@ namespace BTool.Forms
             }
             threadMgr.rspDataIn.ProcessHciReplies(hciReplies);
             DiscoverConnectEvent(hciReplies);
+            OverTheAirDownloadEvent(hciReplies);
         }
 
         /// <summary>

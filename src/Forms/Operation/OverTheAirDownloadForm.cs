@@ -212,7 +212,7 @@ namespace BTool.Forms.Operation
       {
           // Secure is checked only when a BIM image carries security info; it is cleared first so
           // an earlier image's state never carries over.
-          if(imageHdrUtils.FindSecurityInfo((Image)image, ref secInfo)) { this.cbSecure.Checked = true; }
+          if(imageHdrUtils.FindSecurityInfo((Image)image, ref secInfo) && secInfo != null) { this.cbSecure.Checked = true; }
           DisplayMetadata((Image)image);
       }
       else if(image.Type == ImageType.MCUBOOT)

@@ -1,0 +1,228 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Text;
+using System.Threading;
+using BTool;
+using BTool.Oad;
+using Org.BouncyCastle.Crypto.Digests;
+using Org.BouncyCastle.Crypto.Parameters;
+using Org.BouncyCastle.Crypto.Signers;
+using Org.BouncyCastle.Math;
+using Org.BouncyCastle.OpenSsl;
+using Xunit;
+
+namespace BTool.Tests
+{
+    /// <summary>
+    /// Image files of the OAD tab (Data/: bim.bin, the same as bim.hex, bim_secure.bin signed with
+    /// the default key, mcuboot.bin), and the download's timeout timer.
+    /// </summary>
+    public class OadImageTests
+    {
+        private static string DataFile(string name)
+        {
+            return Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data", name);
+        }
+
+        private static string KeyFile(string name)
+        {
+            return Path.Combine(AppDomain.CurrentDomain.BaseDirectory, name);
+        }
+
+        // Reads as the tab does: AutoDetect, then Read.
+        private static IImage ReadImage(string path)
+        {
+            IImage image = null;
+            bool read = false;
+            NoMsgBox(() =>
+            {
+                ImageFile imageFile = new ImageFile(null);
+                image = imageFile.AutoDetect(path);
+                read = (image != null) && imageFile.Read(path, ref image);
+            });
+            Assert.True(read);
+            return image;
+        }
+
+        private static byte[] ToBytes(Image image, bool excludeFieldsForResign)
+        {
+            using (MemoryStream ms = new MemoryStream())
+            using (BinaryWriter bw = new BinaryWriter(ms))
+            {
+                bool written = false;
+                NoMsgBox(() => written = new ImageHdrUtils(null).Write(bw, image, string.Empty, excludeFieldsForResign));
+                Assert.True(written);
+                bw.Flush();
+                return ms.ToArray();
+            }
+        }
+
+        // A message box means a fault; it is closed so that the test fails instead of hanging.
+        private static void NoMsgBox(Action action)
+        {
+            Assert.Equal(0, TestSupport.ClosingMsgBoxes(action));
+        }
+
+        private static bool Verify(byte[] data, byte[] signature)
+        {
+            ECPublicKeyParameters key;
+            using (StreamReader reader = new StreamReader(KeyFile("public.pem")))
+            {
+                key = (ECPublicKeyParameters)new PemReader(reader).ReadObject();
+            }
+            Sha256Digest digest = new Sha256Digest();
+            byte[] hash = new byte[32];
+            digest.BlockUpdate(data, 0, data.Length);
+            digest.DoFinal(hash, 0);
+            ECDsaSigner verifier = new ECDsaSigner();
+            verifier.Init(false, key);
+            // r then s, 32 bytes each, least significant byte first
+            return verifier.VerifySignature(hash, new BigInteger(1, signature.Take(32).Reverse().ToArray()),
+                new BigInteger(1, signature.Skip(32).Reverse().ToArray()));
+        }
+
+        [Fact]
+        public void ReadsEachFormatWithItsMetadata()
+        {
+            foreach (string name in new[] { "bim.bin", "bim.hex" })
+            {
+                Image bim = Assert.IsType<Image>(ReadImage(DataFile(name)));
+                Assert.Equal(ImageType.BIM, bim.Type);
+                Assert.Equal(144u, bim.length);
+                Assert.Equal("SAMPLE01", Encoding.ASCII.GetString(bim.imageHdr.imageId));
+                Assert.Equal(0xFFFE, bim.imageHdr.wirelessTech);
+                Assert.Equal(new byte[] { 1, 2, 3, 4 }, new[] { bim.imageHdr.versionInfo.stackMajor, bim.imageHdr.versionInfo.stackMinor,
+                    bim.imageHdr.versionInfo.appMajor, bim.imageHdr.versionInfo.appMinor });
+                Assert.Equal(1, bim.imageHdr.imageInfo.imageType);
+                Assert.Equal(new[] { ImageHdr.SegmentType.BoundaryInfo, ImageHdr.SegmentType.ContiguousImage },
+                    bim.imageHdr.segmentsList.Select(s => (ImageHdr.SegmentType)s.segmentInfo.segmentType).ToArray());
+                Assert.Equal(64, ((ImageHdr.ContiguousImage)bim.imageHdr.segmentsList[1].segmentData).image.Length);
+                Assert.Equal("Success", new OadUtils(null).GetGeneralStatusStr(Convert.ToByte(bim.imageHdr.crc == new OadUtils(null).GetCRC32(bim))));
+            }
+
+            ImageMCUBoot mcuBoot = Assert.IsType<ImageMCUBoot>(ReadImage(DataFile("mcuboot.bin")));
+            Assert.Equal(ImageType.MCUBOOT, mcuBoot.Type);
+            Assert.Equal(136u, mcuBoot.length);
+            Assert.Equal(Tuple.Create((byte)1, (byte)2, (ushort)3, 4u), mcuBoot.imageHdr.Version);
+            Assert.Equal(32, mcuBoot.imageHdr.ih_hdr_size);
+            Assert.Equal(64u, mcuBoot.imageHdr.ih_img_size);
+        }
+
+        [Fact]
+        public void WriteReadsBackTheSameBytes()
+        {
+            string path = Path.GetTempFileName();
+            try
+            {
+                foreach (string name in new[] { "bim_secure.bin", "mcuboot.bin" })
+                {
+                    // over a longer file, which must not leave its tail behind
+                    File.WriteAllBytes(path, new byte[1000]);
+                    IImage image = ReadImage(DataFile(name));
+                    bool written = false;
+                    NoMsgBox(() => written = new ImageFile(null).Write(path, image));
+                    Assert.True(written);
+                    Assert.Equal(File.ReadAllBytes(DataFile(name)), File.ReadAllBytes(path));
+                }
+            }
+            finally
+            {
+                File.Delete(path);
+            }
+        }
+
+        [Fact]
+        public void Crc32CoversTheImageAfterTheCrcField()
+        {
+            Image image = (Image)ReadImage(DataFile("bim_secure.bin"));
+            OadUtils oadUtils = new OadUtils(null);
+            Assert.Equal(image.imageHdr.crc, oadUtils.GetCRC32(image));
+
+            image.imageHdr.imageId[0] ^= 1;
+            Assert.Equal(image.imageHdr.crc, oadUtils.GetCRC32(image));
+            ((ImageHdr.ContiguousImage)image.imageHdr.segmentsList[2].segmentData).image[63] ^= 1;
+            Assert.NotEqual(image.imageHdr.crc, oadUtils.GetCRC32(image));
+        }
+
+        [Fact]
+        public void Hex2BinPadsGapsBetweenRecords()
+        {
+            string hex = ":020000040000FA\r\n:020000000102FB\r\n:020004000304F3\r\n:00000001FF\r\n";
+            MemoryStream bin = null;
+            NoMsgBox(() => bin = Hex2BinStream(hex));
+            Assert.Equal(new byte[] { 1, 2, 0xFF, 0xFF, 3, 4 }, bin.ToArray());
+        }
+
+        [Fact]
+        public void Hex2BinReportsABadChecksum()
+        {
+            NoMsgBox(() => Hex2BinStream(":020000000102FB\r\n:00000001FF\r\n"));
+            Assert.Equal(1, TestSupport.ClosingMsgBoxes(() => Hex2BinStream(":020000000102FC\r\n:00000001FF\r\n")));
+        }
+
+        [Fact]
+        public void SignatureVerifiesAndFailsForChangedData()
+        {
+            Image image = (Image)ReadImage(DataFile("bim_secure.bin"));
+            ImageHdr.SecurityInfo securityInfo = (ImageHdr.SecurityInfo)image.imageHdr.segmentsList[1].segmentData;
+            byte[] signed = ToBytes(image, true);
+
+            Assert.Equal(securityInfo.signature.signatureInfo.signerInfo, SecSigner.GetSignerInfo(KeyFile("public.pem")));
+            Assert.True(Verify(signed, securityInfo.signature.signatureInfo.signature));
+
+            byte[] signature = SecSigner.GetECDsaSha64Signature(signed, KeyFile("private.pem"));
+            Assert.Equal(64, signature.Length);
+            Assert.True(Verify(signed, signature));
+            signed[signed.Length - 1] ^= 1;
+            Assert.False(Verify(signed, signature));
+        }
+
+        [Fact]
+        public void TimeoutTimerCallsBackOnceWhenItRunsOut()
+        {
+            int calls = 0;
+            using (TimeoutTimer timer = new TimeoutTimer())
+            {
+                timer.Init(50, false);
+                timer.TimerTimedOutCallback = () => Interlocked.Increment(ref calls);
+                timer.Control(TimeoutTimer.RunCtrl.Start);
+                Thread.Sleep(1000);
+            }
+            Assert.Equal(1, calls);
+        }
+
+        [Fact]
+        public void TimeoutTimerDoesNotCallBackAfterStop()
+        {
+            int calls = 0;
+            using (TimeoutTimer timer = new TimeoutTimer())
+            {
+                timer.Init(300, false);
+                timer.TimerTimedOutCallback = () => Interlocked.Increment(ref calls);
+                timer.Control(TimeoutTimer.RunCtrl.Start);
+                Thread.Sleep(50);
+                timer.Control(TimeoutTimer.RunCtrl.Stop);
+                Thread.Sleep(600);
+            }
+            Assert.Equal(0, calls);
+        }
+
+        private static FileStream WriteTemp(string text)
+        {
+            string path = Path.GetTempFileName();
+            File.WriteAllText(path, text);
+            return new FileStream(path, FileMode.Open, FileAccess.Read, FileShare.Read, 4096, FileOptions.DeleteOnClose);
+        }
+
+        private static MemoryStream Hex2BinStream(string hex)
+        {
+            Stream bin = new MemoryStream();
+            using (FileStream fs = WriteTemp(hex))
+            {
+                Assert.True(new Hex2Bin().ToStream(fs.Name, fs, ref bin));
+            }
+            return (MemoryStream)bin;
+        }
+    }
+}
