@@ -293,6 +293,15 @@ namespace BTool
                 public uint numComparison;
             }
 
+            /// <summary>
+            /// The answer to an HCI extension command (events 0x0400 to 0x047F).
+            /// </summary>
+            public class HCIExt_CmdDone
+            {
+                public ushort cmdOpCode;
+                public byte[] data = new byte[0];
+            }
+
             public class GAP_HCI_ExtentionCommandStatus
             {
                 public ushort cmdOpCode;
@@ -323,6 +332,7 @@ namespace BTool
             public GAP_AuthenticationComplete gapAuthenticationComplete;
             public GAP_PasskeyNeeded gapPasskeyNeeded;
             public GAP_HCI_ExtentionCommandStatus gapHciCmdStat;
+            public HCIExt_CmdDone hciExtCmdDone;
         }
 
         /// <summary>
@@ -664,6 +674,13 @@ namespace BTool
                     cmdStat.dataLength = reader.ReadByte();
                     cmdStat.data = ReadBytes(reader, cmdStat.dataLength);
                     return ext.gapHciCmdStat = cmdStat;
+            }
+            if ((ext.header.eventCode & 0xFF80) == 0x0400)
+            {
+                HCI_LE_ExtEvent.HCIExt_CmdDone cmdDone = new HCI_LE_ExtEvent.HCIExt_CmdDone();
+                cmdDone.cmdOpCode = reader.ReadUInt16();
+                cmdDone.data = ReadBytes(reader, (int)(reader.BaseStream.Length - reader.BaseStream.Position));
+                return ext.hciExtCmdDone = cmdDone;
             }
             return null;
         }

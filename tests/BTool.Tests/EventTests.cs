@@ -49,6 +49,16 @@ namespace BTool.Tests
         }
 
         [Fact]
+        public void ExtensionCommandAnswerCarriesItsCommand()
+        {
+            // HCIExt_BuildRevisionDone: status, command opcode 0xFC12, then the revisions
+            HCIReplies hciReplies = Decode(Event(0xFF, 0x12, 0x04, 0x00, 0x12, 0xFC, 0x34, 0x12, 0x00, 0x01));
+            Assert.Equal(0x00, hciReplies.hciLeExtEvent.header.eventStatus);
+            Assert.Equal(0xFC12, hciReplies.hciLeExtEvent.hciExtCmdDone.cmdOpCode);
+            Assert.Equal(new byte[] { 0x34, 0x12, 0x00, 0x01 }, hciReplies.hciLeExtEvent.hciExtCmdDone.data);
+        }
+
+        [Fact]
         public void ShortMalformedOrUnknownPacketsStayRaw()
         {
             byte[][] packets =

@@ -563,6 +563,8 @@ namespace BTool.Forms.Operation
 
         if (SharedAppObjs.overwriteOadLog) { SharedObjects.log.Reopen(); }
 
+        // Set before Start, so that the status the download reports from the start is shown.
+        oadRunning = true;
         if (!oadDownload.Start(oadConnHandle, image, oadConnectInfo, connectParams, 
           this.cbExternalFlash.Checked, this.cbSecure.Checked))
         {
@@ -648,7 +650,8 @@ namespace BTool.Forms.Operation
       }
       else
       {
-        if (statusMsg != null)
+        // A status still on its way when the download has ended must not hide the final status.
+        if (statusMsg != null && oadRunning)
         {
           tbOadStatus.ForeColor = SystemColors.WindowText;
           tbOadStatus.Text = statusMsg;
