@@ -18,6 +18,7 @@ namespace BTool.Tests
     /// Image files of the OAD tab (Data/: bim.bin, the same as bim.hex, bim_secure.bin signed with
     /// the default key, mcuboot.bin), and the download's timeout timer.
     /// </summary>
+    [Collection("UI")]
     public class OadImageTests
     {
         private static string DataFile(string name)
@@ -176,6 +177,14 @@ namespace BTool.Tests
             Assert.True(Verify(signed, signature));
             signed[signed.Length - 1] ^= 1;
             Assert.False(Verify(signed, signature));
+
+            // A changed header is signed anew, as the header dialog has it done on OK; the key
+            // files are read from the current folder.
+            Environment.CurrentDirectory = AppDomain.CurrentDomain.BaseDirectory;
+            image.imageHdr.versionInfo.appMinor++;
+            Assert.False(Verify(ToBytes(image, true), securityInfo.signature.signatureInfo.signature));
+            Assert.True(new OadDownload(null).UpdateSignaure(image, OadAttrInfo.SecurityType.Secure1));
+            Assert.True(Verify(ToBytes(image, true), securityInfo.signature.signatureInfo.signature));
         }
 
         [Fact]

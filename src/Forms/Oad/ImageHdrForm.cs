@@ -178,7 +178,8 @@ namespace BTool.Forms.Oad
         {
             ImageHdr.SecurityInfo securityInfo = null;
             if (imageHdrUtils.FindSecurityInfo(image, ref securityInfo) && (securityInfo != null)
-                && !SignedBytes().SequenceEqual(signedBytes) && !Resign(securityInfo))
+                && !SignedBytes().SequenceEqual(signedBytes)
+                && !new OadDownload(devForm).UpdateSignaure(image, OadAttrInfo.SecurityType.Secure1))
             {
                 return;
             }
@@ -195,23 +196,6 @@ namespace BTool.Forms.Oad
                 imageHdrUtils.Write(bw, image, string.Empty, true);
                 bw.Flush();
                 return ms.ToArray();
-            }
-        }
-
-        private bool Resign(ImageHdr.SecurityInfo securityInfo)
-        {
-            try
-            {
-                securityInfo.signature.signatureInfo.signerInfo = BTool.Oad.SecSigner.GetSignerInfo("public.pem");
-                securityInfo.signature.signatureInfo.signature = BTool.Oad.SecSigner.GetECDsaSha64Signature(SignedBytes(), "private.pem");
-                return true;
-            }
-            catch (Exception ex)
-            {
-                string msg = "Error Signing The Image";
-                displayUtils.DisplayException(this, ref msg, ex, moduleName);
-                devForm.DisplayMsg(SharedAppObjs.MsgType.Error, msg);
-                return false;
             }
         }
 
