@@ -1392,9 +1392,10 @@ namespace BTool
                         devForm.DisplayMsg(SharedAppObjs.MsgType.Info, message);
 
                         // Any non-zero status means the device rejected the metadata, and no block
-                        // is sent.
+                        // is sent; the reason goes to the final status.
                         if (status != 0)
                         {
+                            extendedErrorMessage = oadAttrInfoUtils.GetImageControlStatusStr(status);
                             success = false;
                         }
                         else

@@ -56,6 +56,7 @@ namespace BTool.Tests
         private class Target
         {
             public uint First;
+            public byte IdentifyStatus;
             public Queue<byte[]> BlockAnswers = new Queue<byte[]>();
             public List<byte[]> Blocks = new List<byte[]>();
             public List<byte[]> ControlCmds = new List<byte[]>();
@@ -98,7 +99,7 @@ namespace BTool.Tests
                         break;
                     case 0xFD96:    // GATT_WriteLongCharValue of the metadata: written, accepted
                         yield return Att(0x19, 0x1A);
-                        yield return Notify(Identify, 0x00);
+                        yield return Notify(Identify, IdentifyStatus);
                         break;
                     case 0xFDB6:    // GATT_WriteNoRsp
                         if (handle == Block)
@@ -235,6 +236,20 @@ namespace BTool.Tests
                 run.Download.Stop(true);
                 Assert.False(run.Completed);
                 run.Answer(() => run.Target.ControlCmds.Last()[0] == 0x05);     // cancel sent to the target
+            }
+        }
+
+        [Fact]
+        public void RejectedImageFailsWithTheReasonAndSendsNoBlock()
+        {
+            using (Run run = new Run())
+            {
+                run.Target.IdentifyStatus = 0x09;
+                run.Start(() => run.Completed != null);
+
+                Assert.False(run.Completed);
+                Assert.Equal(new OadAttrInfoUtils().GetImageControlStatusStr(0x09), run.Download.extendedErrorMessage);
+                Assert.Empty(run.Target.Blocks);
             }
         }
 
