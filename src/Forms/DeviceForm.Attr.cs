@@ -10,6 +10,7 @@ namespace BTool.Forms
     public partial class DeviceForm
     {
         public AttrData attrData;
+        private volatile bool attrViewStale = true;
 
         /// <summary>
         /// Replaced, never changed in place, so a reader may walk the list it holds.
@@ -28,7 +29,15 @@ namespace BTool.Forms
             attrData = new AttrData(this);
             scRight.Panel2.Controls.Add(attrData.listView);
             scRight.Panel2Collapsed = false;
-            HandleCreated += (s, e) => BeginInvoke(new MethodInvoker(attrData.UpdateView));
+            // Refilled at most once a tick of the message timer, however many events arrive.
+            msgTimer.Tick += (s, e) =>
+            {
+                if (attrViewStale)
+                {
+                    attrViewStale = false;
+                    attrData.UpdateView();
+                }
+            };
         }
 
         // Implemented by the Discover/Connect part; called for every decoded event.
@@ -60,9 +69,9 @@ namespace BTool.Forms
                     AddPairingInfo(hciLeExtEvent);
                 }
             }
-            if (attrData.AddReply(hciReplies) && IsHandleCreated)
+            if (attrData.AddReply(hciReplies))
             {
-                BeginInvoke(new MethodInvoker(attrData.UpdateView));
+                attrViewStale = true;
             }
             threadMgr.rspDataIn.ProcessHciReplies(hciReplies);
             DiscoverConnectEvent(hciReplies);

@@ -44,7 +44,10 @@ namespace BTool.Forms
         protected RichTextBox rtbMsgLog = new RichTextBox();
 
         private readonly object msgLock = new object();
-        private readonly List<string> pendingMsgs = new List<string>();
+        private readonly Queue<string> pendingMsgs = new Queue<string>();
+        // Shows the pending messages and the attribute list in batches, so a flood of events
+        // leaves the UI free.
+        private readonly Timer msgTimer = new Timer { Interval = 100 };
 
         public DeviceForm(string portName, Stream port)
         {
@@ -84,7 +87,8 @@ namespace BTool.Forms
             scMain.Panel2.Controls.Add(scRight);
             scRight.Panel1.Controls.Add(rtbMsgLog);
             Controls.Add(scMain);
-            HandleCreated += (s, e) => BeginInvoke(new MethodInvoker(ShowPendingMsgs));
+            msgTimer.Tick += (s, e) => ShowPendingMsgs();
+            msgTimer.Start();
             Load += (s, e) =>
             {
                 scMain.SplitterDistance = Math.Max(scMain.Width - 500, scMain.Width / 2);
@@ -116,11 +120,7 @@ namespace BTool.Forms
             SharedObjects.log.Write(line);
             lock (msgLock)
             {
-                pendingMsgs.Add(line);
-            }
-            if (IsHandleCreated)
-            {
-                BeginInvoke(new MethodInvoker(ShowPendingMsgs));
+                pendingMsgs.Enqueue(line);
             }
         }
 
@@ -129,15 +129,22 @@ namespace BTool.Forms
             StringBuilder text = new StringBuilder();
             lock (msgLock)
             {
-                pendingMsgs.ForEach(line => text.Append(line));
-                pendingMsgs.Clear();
+                // Some 2,000 characters a tick: under Mono the log box takes about 25 us a character.
+                while (pendingMsgs.Count > 0 && text.Length < 2000)
+                {
+                    text.Append(pendingMsgs.Dequeue());
+                }
             }
-            rtbMsgLog.AppendText(text.ToString());
-            rtbMsgLog.ScrollToCaret();
+            if (text.Length > 0)
+            {
+                rtbMsgLog.AppendText(text.ToString());
+                rtbMsgLog.ScrollToCaret();
+            }
         }
 
         protected override void OnFormClosed(FormClosedEventArgs e)
         {
+            msgTimer.Dispose();
             threadMgr.Stop();
             port.Dispose();
             base.OnFormClosed(e);
