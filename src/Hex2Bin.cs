@@ -40,6 +40,8 @@ namespace BTool
           // read first record
           Record record = null;
           Record lastRecord = null;
+          // the upper address that the record addresses are added to
+          uint upperAddr = 0;
           bool eofDetected = false;
 
           // Ends on an EndOfFile record or the first failure; a file with no EOF record ends with
@@ -82,28 +84,29 @@ namespace BTool
                   break;
 
                 case RecordType.ExtendedSegmentAddr:
+                  // For data bytes 0x12, 0x34 this gives 0x12000 + 0x340 = 0x12340.
+                  uint newSegmentAddr = ((uint)record.data[0] << 12) + ((uint)record.data[1] << 4);
                   // Gaps before the first upper-address record are never padded.
                   if (lastRecord != null)
                   {
                     // process data previous to setting the next location to store
                     // 0, 1 here is 0xAABB which represents address is 0xAABB0
-                    uint lastByteAddr = lastRecord.address + (uint)lastRecord.count;
-                    // For data bytes 0x12, 0x34 this gives 0x12000 + 0x340 = 0x12340.
-                    uint newStartAddr = ((uint)record.data[0] << 12) + ((uint)record.data[1] << 4);
+                    uint lastByteAddr = upperAddr + lastRecord.address + (uint)lastRecord.count;
 
                     // data should be ordered pad, error if it isn't
-                    PadBytes(lastByteAddr, newStartAddr, ref sBinImage);
+                    PadBytes(lastByteAddr, newSegmentAddr, ref sBinImage);
                   }
+                  upperAddr = newSegmentAddr;
                   break;
 
                 case RecordType.ExtendedLinearAddr:
+                  // For data bytes 0x00, 0x01 this gives 0x00010000.
+                  uint newStartAddr = ((uint)record.data[0] << 24) + ((uint)record.data[1] << 16);
                   if (lastRecord != null)
                   {
                     // process data previous to setting the next location to store
                     // 0, 1 here is 0xAABB which represents address is 0xAABB0000
-                    uint lastByteAddr = lastRecord.address + (uint)lastRecord.count;
-                    // For data bytes 0x00, 0x01 this gives 0x00010000.
-                    uint newStartAddr = ((uint)record.data[0] << 24) + ((uint)record.data[1] << 16);
+                    uint lastByteAddr = upperAddr + lastRecord.address + (uint)lastRecord.count;
 
                     // This aborts the whole conversion; the catch below reports it, and success is
                     // still true when returned.
@@ -116,6 +119,7 @@ namespace BTool
                     // data should be ordered pad, error if it isn't
                     PadBytes(lastByteAddr, newStartAddr, ref sBinImage);
                   }
+                  upperAddr = newStartAddr;
                   break;
 
                 // something isn't right, record type is unknown

@@ -156,6 +156,26 @@ namespace BTool.Tests
         }
 
         [Fact]
+        public void Hex2BinKeepsAnImageOver128KiB()
+        {
+            byte[] image = new byte[140 * 1024];
+            new Random(1).NextBytes(image);
+            StringBuilder hex = new StringBuilder();
+            for (int addr = 0; addr < image.Length; addr += 16)
+            {
+                if (addr % 0x10000 == 0)
+                {
+                    hex.Append(HexRecord(0, 4, (byte)(addr >> 24), (byte)(addr >> 16)));
+                }
+                hex.Append(HexRecord((ushort)addr, 0, new ArraySegment<byte>(image, addr, 16).ToArray()));
+            }
+            hex.Append(HexRecord(0, 1));
+            MemoryStream bin = null;
+            NoMsgBox(() => bin = Hex2BinStream(hex.ToString()));
+            Assert.Equal(image, bin.ToArray());
+        }
+
+        [Fact]
         public void Hex2BinReportsABadChecksum()
         {
             NoMsgBox(() => Hex2BinStream(":020000000102FB\r\n:00000001FF\r\n"));
@@ -222,6 +242,12 @@ namespace BTool.Tests
             string path = Path.GetTempFileName();
             File.WriteAllText(path, text);
             return new FileStream(path, FileMode.Open, FileAccess.Read, FileShare.Read, 4096, FileOptions.DeleteOnClose);
+        }
+
+        private static string HexRecord(ushort address, byte type, params byte[] data)
+        {
+            byte[] record = new byte[] { (byte)data.Length, (byte)(address >> 8), (byte)address, type }.Concat(data).ToArray();
+            return ":" + BitConverter.ToString(record).Replace("-", "") + ((byte)-record.Sum(b => b)).ToString("X2") + "\r\n";
         }
 
         private static MemoryStream Hex2BinStream(string hex)
