@@ -107,7 +107,8 @@ namespace BTool.Forms
             TabPage tabPage = new TabPage(title);
             tabPage.Controls.Add(form);
             tcOperations.TabPages.Add(tabPage);
-            form.Show();
+            // Shown once its tab is shown, so that the form gets Load before Shown.
+            tabPage.VisibleChanged += (s, e) => form.Visible |= tabPage.Visible;
         }
 
         /// <summary>

@@ -1,8 +1,10 @@
 using System;
+using System.Configuration;
 using System.IO;
 using System.Linq;
 using System.Text;
 using System.Threading;
+using System.Windows.Forms;
 using BTool;
 using BTool.Oad;
 using Org.BouncyCastle.Crypto.Digests;
@@ -144,6 +146,28 @@ namespace BTool.Tests
             Assert.Equal(image.imageHdr.crc, oadUtils.GetCRC32(image));
             ((ImageHdr.ContiguousImage)image.imageHdr.segmentsList[2].segmentData).image[63] ^= 1;
             Assert.NotEqual(image.imageHdr.crc, oadUtils.GetCRC32(image));
+        }
+
+        [Fact]
+        public void TabShowsTheLastImageAgain()
+        {
+            // the program's own settings, internal to it
+            SettingsBase settings = (SettingsBase)typeof(Forms.DeviceForm).Assembly.GetType("BTool.Properties.Settings").GetProperty("Default").GetValue(null);
+            settings["Oad_FileName"] = DataFile("bim.bin");
+            Forms.DeviceForm devForm = new Forms.DeviceForm("test", new FakePort());
+            try
+            {
+                devForm.Show();
+                TabPage tabPage = (TabPage)devForm.overTheAirDownloadForm.Parent;
+                ((TabControl)tabPage.Parent).SelectedTab = tabPage;
+                Application.DoEvents();
+                Assert.Equal(DataFile("bim.bin"), devForm.overTheAirDownloadForm.Controls.Find("tbImageFile", true)[0].Text);
+            }
+            finally
+            {
+                devForm.Close();
+                settings["Oad_FileName"] = string.Empty;
+            }
         }
 
         [Fact]
