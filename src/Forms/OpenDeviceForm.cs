@@ -33,7 +33,7 @@ namespace BTool.Forms
             AddRow("Baud Rate", cbBaudRate, 40);
             AddRow("Flow Control", cbFlowControl, 70);
 
-            Button btnOk = new Button { Text = "OK", DialogResult = DialogResult.OK, Left = 120, Top = 110 };
+            Button btnOk = new Button { Text = "OK", Left = 120, Top = 110 };
             Button btnCancel = new Button { Text = "Cancel", DialogResult = DialogResult.Cancel, Left = 205, Top = 110 };
             btnOk.Click += (s, e) =>
             {
@@ -41,7 +41,10 @@ namespace BTool.Forms
                 if (cbPort.Text.Trim().Length == 0 || !int.TryParse(cbBaudRate.Text, out baudRate) || baudRate <= 0)
                 {
                     MessageBox.Show(this, "Enter A Port Name And A Baud Rate", Text);
-                    DialogResult = DialogResult.None;
+                }
+                else
+                {
+                    DialogResult = DialogResult.OK;
                 }
             };
             Controls.Add(btnOk);
