@@ -109,6 +109,8 @@ namespace BTool.Forms
             tcOperations.TabPages.Add(tabPage);
             // Shown once its tab is shown, so that the form gets Load before Shown.
             tabPage.VisibleChanged += (s, e) => form.Visible |= tabPage.Visible;
+            // Closed with the device window, so that a form once shown gets its own FormClosing.
+            FormClosed += (s, e) => form.Close();
         }
 
         /// <summary>

@@ -171,6 +171,34 @@ namespace BTool.Tests
         }
 
         [Fact]
+        public void ClosingTheDeviceKeepsTheExternalFlashChoice()
+        {
+            SettingsBase settings = (SettingsBase)typeof(Forms.DeviceForm).Assembly.GetType("BTool.Properties.Settings").GetProperty("Default").GetValue(null);
+            try
+            {
+                // a tab never shown leaves the saved choice alone
+                settings["Oad_UseExternalFlash"] = true;
+                Forms.DeviceForm devForm = new Forms.DeviceForm("test", new FakePort());
+                devForm.Show();
+                devForm.Close();
+                Assert.True((bool)settings["Oad_UseExternalFlash"]);
+
+                devForm = new Forms.DeviceForm("test", new FakePort());
+                devForm.Show();
+                TabPage tabPage = (TabPage)devForm.overTheAirDownloadForm.Parent;
+                ((TabControl)tabPage.Parent).SelectedTab = tabPage;
+                Application.DoEvents();
+                ((CheckBox)devForm.overTheAirDownloadForm.Controls.Find("cbExternalFlash", true)[0]).Checked = false;
+                devForm.Close();
+                Assert.False((bool)settings["Oad_UseExternalFlash"]);
+            }
+            finally
+            {
+                settings["Oad_UseExternalFlash"] = false;
+            }
+        }
+
+        [Fact]
         public void Hex2BinPadsGapsBetweenRecords()
         {
             string hex = ":020000040000FA\r\n:020000000102FB\r\n:020004000304F3\r\n:00000001FF\r\n";
