@@ -61,6 +61,16 @@ namespace BTool.Tests
             }
         }
 
+        // The program's own settings, internal to it.
+        private static SettingsBase Settings => (SettingsBase)typeof(Forms.DeviceForm).Assembly.GetType("BTool.Properties.Settings").GetProperty("Default").GetValue(null);
+
+        private static void ShowOadTab(Forms.DeviceForm devForm)
+        {
+            TabPage tabPage = (TabPage)devForm.overTheAirDownloadForm.Parent;
+            ((TabControl)tabPage.Parent).SelectedTab = tabPage;
+            Application.DoEvents();
+        }
+
         // A message box means a fault; it is closed so that the test fails instead of hanging.
         private static void NoMsgBox(Action action)
         {
@@ -151,50 +161,43 @@ namespace BTool.Tests
         [Fact]
         public void TabShowsTheLastImageAgain()
         {
-            // the program's own settings, internal to it
-            SettingsBase settings = (SettingsBase)typeof(Forms.DeviceForm).Assembly.GetType("BTool.Properties.Settings").GetProperty("Default").GetValue(null);
-            settings["Oad_FileName"] = DataFile("bim.bin");
+            Settings["Oad_FileName"] = DataFile("bim.bin");
             Forms.DeviceForm devForm = new Forms.DeviceForm("test", new FakePort());
             try
             {
                 devForm.Show();
-                TabPage tabPage = (TabPage)devForm.overTheAirDownloadForm.Parent;
-                ((TabControl)tabPage.Parent).SelectedTab = tabPage;
-                Application.DoEvents();
+                ShowOadTab(devForm);
                 Assert.Equal(DataFile("bim.bin"), devForm.overTheAirDownloadForm.Controls.Find("tbImageFile", true)[0].Text);
             }
             finally
             {
                 devForm.Close();
-                settings["Oad_FileName"] = string.Empty;
+                Settings["Oad_FileName"] = string.Empty;
             }
         }
 
         [Fact]
         public void ClosingTheDeviceKeepsTheExternalFlashChoice()
         {
-            SettingsBase settings = (SettingsBase)typeof(Forms.DeviceForm).Assembly.GetType("BTool.Properties.Settings").GetProperty("Default").GetValue(null);
             try
             {
                 // a tab never shown leaves the saved choice alone
-                settings["Oad_UseExternalFlash"] = true;
+                Settings["Oad_UseExternalFlash"] = true;
                 Forms.DeviceForm devForm = new Forms.DeviceForm("test", new FakePort());
                 devForm.Show();
                 devForm.Close();
-                Assert.True((bool)settings["Oad_UseExternalFlash"]);
+                Assert.True((bool)Settings["Oad_UseExternalFlash"]);
 
                 devForm = new Forms.DeviceForm("test", new FakePort());
                 devForm.Show();
-                TabPage tabPage = (TabPage)devForm.overTheAirDownloadForm.Parent;
-                ((TabControl)tabPage.Parent).SelectedTab = tabPage;
-                Application.DoEvents();
+                ShowOadTab(devForm);
                 ((CheckBox)devForm.overTheAirDownloadForm.Controls.Find("cbExternalFlash", true)[0]).Checked = false;
                 devForm.Close();
-                Assert.False((bool)settings["Oad_UseExternalFlash"]);
+                Assert.False((bool)Settings["Oad_UseExternalFlash"]);
             }
             finally
             {
-                settings["Oad_UseExternalFlash"] = false;
+                Settings["Oad_UseExternalFlash"] = false;
             }
         }
 
