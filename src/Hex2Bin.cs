@@ -72,6 +72,12 @@ namespace BTool
                       // pad any gap up to the new data
                       PadBytes(lastByteAddr, record.address, ref sBinImage);
                     }      
+                    else if (recordNum > 2 && (lastRecord.recordType == RecordType.ExtendedLinearAddr || lastRecord.recordType == RecordType.ExtendedSegmentAddr))
+                    {
+                      // the upper-address record before this one padded up to its base, so pad up to
+                      // this record's offset from it
+                      PadBytes(0, record.address, ref sBinImage);
+                    }
                   }
 
                   // write the data to the stream
@@ -108,8 +114,8 @@ namespace BTool
                     // 0, 1 here is 0xAABB which represents address is 0xAABB0000
                     uint lastByteAddr = upperAddr + lastRecord.address + (uint)lastRecord.count;
 
-                    // This aborts the whole conversion; the catch below reports it, and success is
-                    // still true when returned.
+                    // This aborts the whole conversion; the catch below reports it and returns
+                    // false.
                     if (newStartAddr == LOKI_THOR_CCFG_SECTION_ADDRESS)
                     {
                       // this is CCFG area on LOKi and THOR: conversion is aborted
@@ -156,6 +162,7 @@ namespace BTool
         S msg = "Error Converting Hex2Bin" + Environment.NewLine + ex.Message + Environment.NewLine + 
                 "Record Number = " + recordNum.ToString() + Environment.NewLine + "Filename = " + hexFilename + Environment.NewLine;
         msgBox.UserMsgBox(SharedObjects.mainWin, MsgBox.MsgTypes.Error, msg, moduleName);
+        success = false;
       }
 
       return (success);
@@ -175,7 +182,7 @@ namespace BTool
     }
 
     /// <summary>
-    /// Returns true even on a checksum mismatch; the mismatch is only shown to the user.
+    /// Returns false on a checksum mismatch, which is also shown to the user.
     /// </summary>
     private bool ReadRecord(BinaryReader brHexFile, ref Record record, I recordNum)
     {
@@ -224,10 +231,10 @@ namespace BTool
           msgBox.UserMsgBox(SharedObjects.mainWin, MsgBox.MsgTypes.Error, msg, moduleName);
         }
 
-        // read the record termination
-        brHexFile.ReadBytes(RecordEndFieldLength);
+        // read the record termination, CR and NL or a lone NL
+        brHexFile.ReadBytes(brHexFile.PeekChar() == '\r' ? RecordEndFieldLength : 1);
 
-        success = true;
+        success = (record.checksum == checksum);
       }
       catch (Exception ex)
       {
@@ -266,6 +273,6 @@ namespace BTool
     private const int RecordTypeFieldLength = 2;       // 00 thru 05
     private const int RecordDataFieldWireLength = 2;   // one data byte as 2 ASCII chars
     private const int RecordChecksumFieldLength = 2;
-    private const int RecordEndFieldLength = 2;        // CR and NL
+    private const int RecordEndFieldLength = 2;        // CR and NL, or NL alone
   }
 }

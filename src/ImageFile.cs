@@ -168,7 +168,8 @@ namespace BTool
                 Hex2Bin hex2Bin = new Hex2Bin();
                 
                 sImage = new MemoryStream();
-                hex2Bin.ToStream(imageFilename, fs, ref sImage);
+                // a failed conversion leaves no image to read
+                if (!hex2Bin.ToStream(imageFilename, fs, ref sImage)) { sImage.SetLength(0); }
             }
 
             else

@@ -168,6 +168,19 @@ namespace BTool.Tests
                 devForm.Show();
                 ShowOadTab(devForm);
                 Assert.Equal(DataFile("bim.bin"), devForm.overTheAirDownloadForm.Controls.Find("tbImageFile", true)[0].Text);
+                devForm.Close();
+
+                // a saved file that is gone or not an image leaves no name, and Send off
+                foreach (string file in new[] { DataFile("gone.bin"), KeyFile("public.pem") })
+                {
+                    Settings["Oad_FileName"] = file;
+                    devForm = new Forms.DeviceForm("test", new FakePort());
+                    devForm.Show();
+                    TestSupport.ClosingMsgBoxes(() => ShowOadTab(devForm));
+                    Assert.Equal(string.Empty, devForm.overTheAirDownloadForm.Controls.Find("tbImageFile", true)[0].Text);
+                    Assert.False(devForm.overTheAirDownloadForm.Controls.Find("btnSendImage", true)[0].Enabled);
+                    devForm.Close();
+                }
             }
             finally
             {
@@ -208,6 +221,14 @@ namespace BTool.Tests
             MemoryStream bin = null;
             NoMsgBox(() => bin = Hex2BinStream(hex));
             Assert.Equal(new byte[] { 1, 2, 0xFF, 0xFF, 3, 4 }, bin.ToArray());
+
+            // data at an offset from a new upper address, with lone LF line ends too
+            hex = HexRecord(0, 4, 0, 0) + HexRecord(0xFFFE, 0, 1, 2) + HexRecord(0, 4, 0, 1) + HexRecord(2, 0, 3, 4) + HexRecord(0, 1);
+            foreach (string text in new[] { hex, hex.Replace("\r\n", "\n") })
+            {
+                NoMsgBox(() => bin = Hex2BinStream(text));
+                Assert.Equal(new byte[] { 1, 2, 0xFF, 0xFF, 3, 4 }, bin.ToArray());
+            }
         }
 
         [Fact]
@@ -231,10 +252,22 @@ namespace BTool.Tests
         }
 
         [Fact]
-        public void Hex2BinReportsABadChecksum()
+        public void Hex2BinFailsOnABadChecksumOrTheReservedAddress()
         {
             NoMsgBox(() => Hex2BinStream(":020000000102FB\r\n:00000001FF\r\n"));
-            Assert.Equal(1, TestSupport.ClosingMsgBoxes(() => Hex2BinStream(":020000000102FC\r\n:00000001FF\r\n")));
+            Assert.Equal(1, TestSupport.ClosingMsgBoxes(() => Hex2BinStream(":020000000102FC\r\n:00000001FF\r\n", false)));
+            Assert.Equal(1, TestSupport.ClosingMsgBoxes(() => Hex2BinStream(HexRecord(0, 0, 1, 2) + HexRecord(0, 4, 0x4E, 0x02) + HexRecord(0, 1), false)));
+
+            // the tab reads no image from a file that fails to convert
+            string hex = Path.GetTempFileName() + ".hex";
+            string[] lines = File.ReadAllLines(DataFile("bim.hex"));
+            int last = lines.Length - 2;
+            lines[last] = lines[last].Substring(0, lines[last].Length - 2) + ((Convert.ToByte(lines[last].Substring(lines[last].Length - 2), 16) + 1) & 0xFF).ToString("X2");
+            File.WriteAllLines(hex, lines);
+            IImage image = new Image();
+            TestSupport.ClosingMsgBoxes(() => image = new ImageFile(null).AutoDetect(hex));
+            Assert.Null(image);
+            File.Delete(hex);
         }
 
         [Fact]
@@ -305,12 +338,12 @@ namespace BTool.Tests
             return ":" + BitConverter.ToString(record).Replace("-", "") + ((byte)-record.Sum(b => b)).ToString("X2") + "\r\n";
         }
 
-        private static MemoryStream Hex2BinStream(string hex)
+        private static MemoryStream Hex2BinStream(string hex, bool converts = true)
         {
             Stream bin = new MemoryStream();
             using (FileStream fs = WriteTemp(hex))
             {
-                Assert.True(new Hex2Bin().ToStream(fs.Name, fs, ref bin));
+                Assert.Equal(converts, new Hex2Bin().ToStream(fs.Name, fs, ref bin));
             }
             return (MemoryStream)bin;
         }

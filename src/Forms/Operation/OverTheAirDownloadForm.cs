@@ -78,12 +78,12 @@ namespace BTool.Forms.Operation
         {
           bool readStatus = false;
 
-          // AutoDetect returning null means the format was not recognised; the size is blanked and
-          // the file-dependent controls are turned off.
-          image = imageFile.AutoDetect(tbImageFile.Text);
+          // A file that is gone, or AutoDetect returning null because the format was not
+          // recognised, blanks the name and size and turns the file-dependent controls off.
+          image = File.Exists(tbImageFile.Text) ? imageFile.AutoDetect(tbImageFile.Text) : null;
           if (image == null) 
           {
-            tbImageSizeBytes.Text = "";
+            tbImageFile.Text = tbImageSizeBytes.Text = "";
             FileUserInput();
             return;
           }
@@ -568,8 +568,9 @@ namespace BTool.Forms.Operation
         if (!oadDownload.Start(oadConnHandle, image, oadConnectInfo, connectParams, 
           this.cbExternalFlash.Checked, this.cbSecure.Checked))
         {
-          // If Start fails, completion is not awaited, so the controls are re-enabled here.
-          // Otherwise OadDownloadComplete re-enables them.
+          // If Start fails, completion is not awaited, so the connection settings are restored
+          // and the controls re-enabled here. Otherwise OadDownloadComplete does both.
+          if (Properties.Settings.Default.Oad_Connection_UseConnSettings) { RestoreConnectionParameters(); }
           oadRunning = false;
           OadUserInput(true);
         }
