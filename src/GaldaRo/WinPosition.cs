@@ -168,6 +168,9 @@ namespace GaldaRo
 		    Rectangle screenSize = Screen.PrimaryScreen.WorkingArea;
 		    if (newSize.Height > 0 && newSize.Width > 0)
 		    {
+			    // The saved size is in base DPI units, like the location.
+			    newSize.Width = (int)BaseDpiToDisplayDpiX(newSize.Width);
+			    newSize.Height = (int)BaseDpiToDisplayDpiY(newSize.Height);
 			    // An oversized width or height is cut to the work area and pinned to that edge,
 			    // setting winAdjustment.
 			    if (newSize.Width > screenSize.Width)
@@ -192,7 +195,7 @@ namespace GaldaRo
 			    pass = false;
 		    }
 		    Point xlocation = newLocation;
-            // Only the location is scaled to display DPI here.
+            // The location is scaled to display DPI here.
             xlocation.X = (int)BaseDpiToDisplayDpiX(newLocation.X);
             xlocation.Y = (int)BaseDpiToDisplayDpiY(newLocation.Y);
             if (xlocation.X + finalSize.Width > screenSize.Width ||

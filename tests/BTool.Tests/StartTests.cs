@@ -1,4 +1,7 @@
+using System.Drawing;
 using System.IO;
+using System.Reflection;
+using System.Windows.Forms;
 using GaldaRo;
 using Xunit;
 
@@ -59,6 +62,29 @@ namespace BTool.Tests
             Assert.Equal(new byte[] { 0x01, 0xAB }, dataUtils.GetHexBytes("01 AB", null));
             Assert.Null(dataUtils.GetHexBytes("01 XY", null));
             Assert.Null(dataUtils.GetBytesFromString("0A1"));
+        }
+
+        [Fact]
+        public void WindowComesBackAtItsSizeAbove96Dpi()
+        {
+            WinPosition.Dpi dpi = (WinPosition.Dpi)typeof(WinPosition).GetField("dpi", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+            dpi.x = dpi.y = 144;
+            try
+            {
+                WinPosition winPosition = new WinPosition();
+                Size savSize = Size.Empty, winSize = Size.Empty;
+                Point savLocation = Point.Empty, winLocation = Point.Empty;
+                FormWindowState savState = FormWindowState.Normal, winState = FormWindowState.Normal;
+                bool winAdjustment = false;
+                winPosition.SaveWinPosition(new Size(300, 210), new Point(30, 60), FormWindowState.Normal, Size.Empty, Point.Empty, ref savSize, ref savLocation, ref savState);
+                winPosition.LoadWinPosition(false, savSize, savLocation, savState, ref winSize, ref winLocation, ref winState, ref winAdjustment);
+                Assert.Equal(new Size(300, 210), winSize);
+                Assert.Equal(new Point(30, 60), winLocation);
+            }
+            finally
+            {
+                dpi.x = dpi.y = WinPosition.BaseDpi;
+            }
         }
     }
 }
