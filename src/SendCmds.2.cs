@@ -595,9 +595,9 @@ namespace BTool
                 using (BinaryWriter swpayload = new BinaryWriter(spayload))
                 {
                     swpayload.Write(obj.connHandle);
-                    // The payload here holds the connection handle, offset and value, with no
-                    // attribute handle.
-                    swpayload.Write(obj.offset);
+                    // The payload holds the connection handle, the descriptor's attribute handle
+                    // and the value.
+                    swpayload.Write(obj.handle);
                     rc = LoadString2Bytes(swpayload, obj.value, GetVariableName(() => obj.value), 0);
                     if (!rc)
                     {

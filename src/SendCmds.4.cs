@@ -589,9 +589,8 @@ namespace BTool
                             break;
 
                         case HCICmds.GAP.AdvParamId.GAP_ADV_PARAM_PEER_ADDRESS:
-                            // When the address is invalid, retStatus is set false but the code
-                            // goes on past the break and still calls SendCmd. In that case the
-                            // packet holds only the handle and the id.
+                            // When the address is invalid, retStatus is set false and nothing is
+                            // sent.
                             byte[] addr = devUtils.String2BDA_LSBMSB(obj.peerAddress);
                             if (addr == null)
                             {
@@ -634,7 +633,10 @@ namespace BTool
                     parameters.AddRange(ms.ToArray());
                 }
 
-                retStatus = SendCmd(obj, parameters);
+                if (retStatus)
+                {
+                    retStatus = SendCmd(obj, parameters);
+                }
             }
             catch (Exception ex)
             {

@@ -790,8 +790,8 @@ namespace BTool
         }
 
         /// <summary>
-        /// Bits do not follow parameter order: the AoA flag sets 0x10 and the CTE-only flag sets
-        /// 0x01. All five flags give 0x1F.
+        /// One bit for each flag in parameter order: the AoA flag sets 0x01 and the CTE-only flag
+        /// sets 0x10. All five flags give 0x1F.
         /// </summary>
         public byte GetPeriodicAdvSyncCteTypesMask(byte syncTypeDoNotSyncAoaCte, byte syncTypeDoNotSyncAodCte1us, byte syncTypeDoNotSyncAodCte2us, byte syncTypeNotInUse, byte syncTypeSyncWithCteOnly)
         {
@@ -799,7 +799,7 @@ namespace BTool
 
             //no AoA constant tone extension Mask
             if (syncTypeDoNotSyncAoaCte == 1)
-                Mask |= 0x0010;
+                Mask |= 0x0001;
 
             //no AoD CTE1us Mask
             if (syncTypeDoNotSyncAodCte1us == 1)
@@ -815,7 +815,7 @@ namespace BTool
 
             //Sync with CTE only Mask
             if (syncTypeSyncWithCteOnly == 1)
-                Mask |= 0x0001;
+                Mask |= 0x0010;
 
             return Mask;
         }

@@ -453,7 +453,7 @@ namespace BTool
                     // place by the time the controller answers. It starts from the current info
                     // and changes only the address, stored upper-case.
                     devForm.tmpDevInfoCfg = devForm.devInfoCfg;
-                    devForm.tmpDevInfoCfg.bdAddressStr = devForm.HCIExt_SetBDADDRCmd.bleDevAddr.ToUpper();
+                    devForm.tmpDevInfoCfg.bdAddressStr = obj.bleDevAddr.ToUpper();
                     // send command
                     success = SendCmd(obj, data);
                 }

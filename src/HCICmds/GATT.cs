@@ -186,7 +186,7 @@ namespace HCICmds.GATT
         public string cmdName = "GATT_WriteCharDesc";
         public ushort opCodeValue = 0xFDC0;
         public ushort connHandle { get; set; } = 0xFFFE;
-        public ushort offset { get; set; } = 0x0000;
+        public ushort handle { get; set; } = 0x0001;
         public string value { get; set; } = "00:00";
     }
 

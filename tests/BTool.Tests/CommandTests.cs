@@ -53,8 +53,17 @@ namespace BTool.Tests
             Assert.Null(utils.String2UInt16_LSBMSB("0x10000", 16));
         }
 
+        // Sends obj and returns its packet once all of it is written.
+        private static byte[] SentPacket(Forms.DeviceForm devForm, FakePort port, object obj)
+        {
+            int start = port.Written().Length;
+            Assert.True((bool)typeof(SendCmds).GetMethod("Send", new[] { obj.GetType() }).Invoke(devForm.sendCmds, new[] { obj }));
+            Assert.True(TestSupport.WaitFor(() => port.Written().Length > start + 4 && port.Written().Length == start + 4 + port.Written()[start + 3]));
+            return port.Written().Skip(start).ToArray();
+        }
+
         [Fact]
-        public void PairingRequestCarriesItsOwnKeyDistribution()
+        public void FieldsGoWhereTheInterfacePutsThem()
         {
             FakePort port = new FakePort();
             Forms.DeviceForm devForm = new Forms.DeviceForm("test", port);
@@ -62,11 +71,19 @@ namespace BTool.Tests
             {
                 devForm.GAP_Authenticate.secReq_keyDist = 0x11;
                 devForm.GAP_Authenticate.pairReq_keyDist = 0x22;
-                Assert.True(devForm.sendCmds.Send(devForm.GAP_Authenticate));
-                Assert.True(TestSupport.WaitFor(() => port.Written().Length > 4 && port.Written().Length == 4 + port.Written()[3]));
-                byte[] packet = port.Written();
+                byte[] packet = SentPacket(devForm, port, devForm.GAP_Authenticate);
                 Assert.Equal(0x22, packet[packet.Length - 1]);
                 Assert.Equal(0x11, packet[packet.Length - 7]);
+
+                // connection handle, attribute handle, value
+                devForm.GATT_WriteCharDesc.connHandle = 0x0000;
+                devForm.GATT_WriteCharDesc.handle = 0x0123;
+                devForm.GATT_WriteCharDesc.value = "01:00";
+                Assert.Equal(new byte[] { 0x00, 0x00, 0x23, 0x01, 0x01, 0x00 }, SentPacket(devForm, port, devForm.GATT_WriteCharDesc).Skip(4));
+
+                // the sync CTE types end the packet, "no AoA" in bit 0
+                devForm.GapScan_PeriodicAdvCreateSync.syncTypeDoNotSyncAoaCte = HCICmds.EnableDisable.Enable;
+                Assert.Equal(0x01, SentPacket(devForm, port, devForm.GapScan_PeriodicAdvCreateSync).Last());
             }
             finally
             {
@@ -84,6 +101,10 @@ namespace BTool.Tests
                 devForm.HCIExt_SetBDADDRCmd.bleDevAddr = "11:22:XX";
                 bool sent = true;
                 Assert.Equal(1, TestSupport.ClosingMsgBoxes(() => sent = devForm.sendCmds.Send(devForm.HCIExt_SetBDADDRCmd)));
+                Assert.False(sent);
+                devForm.GapAdv_setParam.paramId = HCICmds.GAP.AdvParamId.GAP_ADV_PARAM_PEER_ADDRESS;
+                devForm.GapAdv_setParam.peerAddress = "11:22";
+                Assert.Equal(1, TestSupport.ClosingMsgBoxes(() => sent = devForm.sendCmds.Send(devForm.GapAdv_setParam)));
                 Assert.False(sent);
                 Assert.Equal(0, devForm.threadMgr.txDataOut.dataQ.Count);
                 Assert.Empty(port.Written());
