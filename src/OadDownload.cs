@@ -154,6 +154,7 @@ namespace BTool
             externalFlash = extFlash;
             oadSecurityType = secure ? OadAttrInfo.SecurityType.Secure1 : OadAttrInfo.SecurityType.NotSecure;
             downloadSuccess = false;
+            sendOadCancelCmd = false;
             oadIsRunning = true;
             retries = MaxRetries;
             lastImageBlockRsp = null;
@@ -467,9 +468,9 @@ namespace BTool
 
                             // Without a StartReset configuration handle the device cannot be reset
                             // this way, so OAD service discovery is tried on the current link.
-                            if ((oadAttrInfo.startReset.charCfgInfo.cfgHandle == 0x0000) && (OadDownloadStatusCallback != null))
+                            if (oadAttrInfo.startReset.charCfgInfo.cfgHandle == 0x0000)
                             {
-                                OadDownloadStatusCallback.Invoke(SharedAppObjs.MsgType.Warning, "OAD Attribute StartReset Handle Not Found Error" + Environment.NewLine + "Attempting To Discover Oad Service", true);
+                                OadDownloadStatusCallback?.Invoke(SharedAppObjs.MsgType.Warning, "OAD Attribute StartReset Handle Not Found Error" + Environment.NewLine + "Attempting To Discover Oad Service", true);
 
                                 success = DiscoverOadService();
                             }
@@ -1445,19 +1446,22 @@ namespace BTool
                                 if (success)
                                 {
                                     message += "Block Size = 0x" + blockSize.ToString("X4") + " (" + blockSize.ToString() + ")" + Environment.NewLine;
-                                }
 
-                                // The device reports its block size including the 4-byte block
-                                // number that starts every block write, so only the rest carries
-                                // image data. For example, 244 reported leaves 240 data bytes, and
-                                // a 100000-byte image then needs ceil(416.67) = 417 blocks.
-                                blockSize -= OAD_BLK_HDR_SZ;
-                                float calcTotalBlocks = (float)image.length / blockSize;
-                                totalBlocks = (uint)Math.Ceiling(calcTotalBlocks);
+                                    // The device reports its block size including the 4-byte block
+                                    // number that starts every block write, so only the rest carries
+                                    // image data. For example, 244 reported leaves 240 data bytes, and
+                                    // a 100000-byte image then needs ceil(416.67) = 417 blocks.
+                                    blockSize -= OAD_BLK_HDR_SZ;
+                                    float calcTotalBlocks = (float)image.length / blockSize;
+                                    totalBlocks = (uint)Math.Ceiling(calcTotalBlocks);
+                                }
 
                                 devForm.DisplayMsg(SharedAppObjs.MsgType.Info, message);
 
-                                SendImageIdentify();
+                                if (success)
+                                {
+                                    SendImageIdentify();
+                                }
                                 break;
 
                             case (byte)ImageControl.Msg.Rsp.SetImageCountRsp:

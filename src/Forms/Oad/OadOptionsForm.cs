@@ -108,6 +108,7 @@ namespace BTool.Forms.Oad
 			btnOk.Enabled = enabled;
 			btnCancel.Enabled = enabled;
 			nudBlockSize.Enabled = enabled;
+			cbEnableImage.Enabled = enabled;
 
 			connectionSettingsForm.UserInputControl(enabled);
 		}

@@ -381,7 +381,7 @@ namespace BTool.Forms.Operation
                 {
                     Text = "GAP AE"
                 };
-                gapNode.Name = "GAP AE";
+                gapNodeAE.Name = "GAP AE";
                 tvAdvCmdList.Nodes.Add(gapNodeAE);
 
                 AddNewNode(ref gapNodeAE, devForm.GapAdv_create.cmdName, devForm.GapAdv_create);
@@ -725,7 +725,7 @@ namespace BTool.Forms.Operation
             {
                 // With no node selected, SelectedNode is null and this throws. The outer catch
                 // turns that into the "Select A Command First" prompt. Any other exception
-                // escaping a case below gets the same prompt.
+                // escaping a case below is shown with its own message.
                 String cmd = tvAdvCmdList.SelectedNode.Text;
 
                 // Dispatch is by node Text, not by Tag. A command packet whose cmdName equals one
@@ -944,11 +944,11 @@ namespace BTool.Forms.Operation
                         break;
                 }
             }
-            catch
+            catch (Exception ex)
             {
                 // Reached chiefly when SelectedNode is null (see above). The result is reported as
                 // not sent.
-                msgBox.UserMsgBox(GaldaRo.SharedObjects.mainWin, GaldaRo.MsgBox.MsgTypes.Warning, "Select A Command First" + System.Environment.NewLine, moduleName);
+                msgBox.UserMsgBox(GaldaRo.SharedObjects.mainWin, GaldaRo.MsgBox.MsgTypes.Warning, (tvAdvCmdList.SelectedNode == null ? "Select A Command First" : ex.Message) + System.Environment.NewLine, moduleName);
                 sent = false;
             }
             return sent;
