@@ -53,11 +53,11 @@ namespace BTool.Tests
             Assert.Null(utils.String2UInt16_LSBMSB("0x10000", 16));
         }
 
-        // Sends obj and returns its packet once all of it is written.
-        private static byte[] SentPacket(Forms.DeviceForm devForm, FakePort port, object obj)
+        // Sends and returns the packet once all of it is written.
+        private static byte[] SentPacket(FakePort port, System.Func<bool> send)
         {
             int start = port.Written().Length;
-            Assert.True((bool)typeof(SendCmds).GetMethod("Send", new[] { obj.GetType() }).Invoke(devForm.sendCmds, new[] { obj }));
+            Assert.True(send());
             Assert.True(TestSupport.WaitFor(() => port.Written().Length > start + 4 && port.Written().Length == start + 4 + port.Written()[start + 3]));
             return port.Written().Skip(start).ToArray();
         }
@@ -71,7 +71,7 @@ namespace BTool.Tests
             {
                 devForm.GAP_Authenticate.secReq_keyDist = 0x11;
                 devForm.GAP_Authenticate.pairReq_keyDist = 0x22;
-                byte[] packet = SentPacket(devForm, port, devForm.GAP_Authenticate);
+                byte[] packet = SentPacket(port, () => devForm.sendCmds.Send(devForm.GAP_Authenticate));
                 Assert.Equal(0x22, packet[packet.Length - 1]);
                 Assert.Equal(0x11, packet[packet.Length - 7]);
 
@@ -79,11 +79,11 @@ namespace BTool.Tests
                 devForm.GATT_WriteCharDesc.connHandle = 0x0000;
                 devForm.GATT_WriteCharDesc.handle = 0x0123;
                 devForm.GATT_WriteCharDesc.value = "01:00";
-                Assert.Equal(new byte[] { 0x00, 0x00, 0x23, 0x01, 0x01, 0x00 }, SentPacket(devForm, port, devForm.GATT_WriteCharDesc).Skip(4));
+                Assert.Equal(new byte[] { 0x00, 0x00, 0x23, 0x01, 0x01, 0x00 }, SentPacket(port, () => devForm.sendCmds.Send(devForm.GATT_WriteCharDesc)).Skip(4));
 
                 // the sync CTE types end the packet, "no AoA" in bit 0
                 devForm.GapScan_PeriodicAdvCreateSync.syncTypeDoNotSyncAoaCte = HCICmds.EnableDisable.Enable;
-                Assert.Equal(0x01, SentPacket(devForm, port, devForm.GapScan_PeriodicAdvCreateSync).Last());
+                Assert.Equal(0x01, SentPacket(port, () => devForm.sendCmds.Send(devForm.GapScan_PeriodicAdvCreateSync)).Last());
             }
             finally
             {
