@@ -34,14 +34,6 @@ namespace BTool
             Authorization = 0x08,
         }
 
-        /// <summary>
-        /// SUCCESS is the status of the event that ends a procedure successfully.
-        /// </summary>
-        public enum EventStatus : byte
-        {
-            SUCCESS = 0x1A,
-        }
-
         public enum OTA : ushort
         {
             Oad_Service_UUID = 0xFFC0,

@@ -195,14 +195,14 @@ namespace BTool
                     {
                         for (int i = 0; i < uuidNode.Count; i++)
                         {
-                            AttrUuid.Data temp = new AttrUuid.Data();
+                            AttrUuid.Data uuidData = new AttrUuid.Data();
 
                             tagField = "Key";
                             // The "0x" prefix is removed wherever it occurs, not only at the
                             // start, and the rest is kept as the dictionary key.
-                            temp.uuid = uuidNode[i].InnerText.Replace("0x", String.Empty).Trim();
+                            uuidData.uuid = uuidNode[i].InnerText.Replace("0x", String.Empty).Trim();
 
-                            if (temp.uuid.Length == 0)
+                            if (uuidData.uuid.Length == 0)
                             {
                                 rc = InvalidTagStringFound(tagField, xmlFileName, moduleName);
                                 break;
@@ -210,9 +210,9 @@ namespace BTool
 
                             // The hex string must have an even length so it splits into whole
                             // bytes, e.g. "2A00" gives 2 bytes and "2A0" is rejected.
-                            if ((temp.uuid.Length % 2) != 0)
+                            if ((uuidData.uuid.Length % 2) != 0)
                             {
-                                rc = InvalidStringLengthFound(tagField, temp.uuid, xmlFileName, moduleName);
+                                rc = InvalidStringLengthFound(tagField, uuidData.uuid, xmlFileName, moduleName);
                                 break;
                             }
                      
@@ -220,14 +220,14 @@ namespace BTool
 
                             try
                             {
-                                temp.indentLevel = Convert.ToByte(indentNode[i].InnerText.Trim());
+                                uuidData.indentLevel = Convert.ToByte(indentNode[i].InnerText.Trim());
                             }
                             catch (Exception ex)
                             {
                                 // A bad indent level is reported and replaced with 0. The helper's
                                 // return value sets rc, which can stop the load after this entry.
                                 rc = xmlDataReaderUtils.InvalidTagValueFound(tagField, xmlFileName, indentNode[i].InnerText.Trim(), 0.ToString(), ex.Message, moduleName);
-                                temp.indentLevel = 0;
+                                uuidData.indentLevel = 0;
                             }
 
                             tagField = "Value Display";
@@ -239,20 +239,20 @@ namespace BTool
                             switch (valueDsp)
                             {
                                 case "Hex":
-                                    temp.valueDsp = AttrData.ValueDisplay.Hex;
+                                    uuidData.valueDsp = AttrData.ValueDisplay.Hex;
                                     break;
 
                                 case "Dec":
-                                    temp.valueDsp = AttrData.ValueDisplay.Dec;
+                                    uuidData.valueDsp = AttrData.ValueDisplay.Dec;
                                     break;
 
                                 case "Asc":
-                                    temp.valueDsp = AttrData.ValueDisplay.Ascii;
+                                    uuidData.valueDsp = AttrData.ValueDisplay.Ascii;
                                     break;
 
                                 default:
                                     rc = xmlDataReaderUtils.InvalidTagValueFound(tagField, xmlFileName, valueDisplayNode[i].InnerText.Trim(), AttrData.ValueDisplay.Hex.ToString(), null, moduleName);
-                                    temp.valueDsp = AttrData.ValueDisplay.Hex;
+                                    uuidData.valueDsp = AttrData.ValueDisplay.Hex;
                                     break;
                             }
 
@@ -263,26 +263,26 @@ namespace BTool
                             switch (valueEdt)
                             {
                                 case "Edit":
-                                    temp.valueEdit = AttrData.ValueEdit.Editable;
+                                    uuidData.valueEdit = AttrData.ValueEdit.Editable;
                                     break;
 
                                 case "Read":
-                                    temp.valueEdit = AttrData.ValueEdit.ReadOnly;
+                                    uuidData.valueEdit = AttrData.ValueEdit.ReadOnly;
                                     break;
 
                                 default:
                                     rc = xmlDataReaderUtils.InvalidTagValueFound(tagField, xmlFileName, valueEditNode[i].InnerText.Trim(), AttrData.ValueEdit.Editable.ToString(), null, moduleName);
-                                    temp.valueEdit = AttrData.ValueEdit.Editable;
+                                    uuidData.valueEdit = AttrData.ValueEdit.Editable;
                                     break;
                             }
 
                             tagField = "Uuid Description";
 
-                            temp.uuidDesc = uuidDescNode[i].InnerText.Trim();
+                            uuidData.uuidDesc = uuidDescNode[i].InnerText.Trim();
 
                             tagField = "Value Description";
 
-                            temp.valueDesc = valueDescNode[i].InnerText.Trim();
+                            uuidData.valueDesc = valueDescNode[i].InnerText.Trim();
 
                             tagField = "Foreground Color";
 
@@ -294,11 +294,11 @@ namespace BTool
                             if (clr.ToKnownColor() == 0)
                             {
                                 rc = xmlDataReaderUtils.InvalidTagValueFound(tagField, xmlFileName, fgColorNode[i].InnerText.Trim(), AttrData.defaultForeground.ToString(), null, moduleName);
-                                temp.foreColor = AttrData.defaultForeground;
+                                uuidData.foreColor = AttrData.defaultForeground;
                             }
                             else
                             {
-                                temp.foreColor = clr;
+                                uuidData.foreColor = clr;
                             }
 
                             tagField = "Background Color";
@@ -308,11 +308,11 @@ namespace BTool
                             if (clr.ToKnownColor() == 0)
                             {
                                 rc = xmlDataReaderUtils.InvalidTagValueFound(tagField, xmlFileName, bgColorNode[i].InnerText.Trim(), AttrData.defaultBackground.ToString(), null, moduleName);
-                                temp.backColor = AttrData.defaultBackground;
+                                uuidData.backColor = AttrData.defaultBackground;
                             }
                             else
                             {
-                                temp.backColor = clr;
+                                uuidData.backColor = clr;
                             }
 
                             tagField = "Store Data Item";
@@ -321,11 +321,11 @@ namespace BTool
                             {
                                 // Every entry in a data_set takes the first data_set_name. If the
                                 // name is missing or empty, the placeholder is used instead.
-                                temp.dataSetName = dataSetNameNode.Item(0).FirstChild.Value;
+                                uuidData.dataSetName = dataSetNameNode.Item(0).FirstChild.Value;
                             }
                             catch
                             {
-                                temp.dataSetName = "Unknown Data Set Name";
+                                uuidData.dataSetName = "Unknown Data Set Name";
                             }
                                                      
                             if (AttrUuid.dictAccess.WaitOne())
@@ -334,13 +334,13 @@ namespace BTool
                                 {
                                     // Dictionary.Add throws on a duplicate UUID. The catch reports
                                     // it, and rc stays false, so loading stops.
-                                    AttrUuid.dict.Add(temp.uuid, temp);
+                                    AttrUuid.dict.Add(uuidData.uuid, uuidData);
                                 }
                                 catch (Exception ex)
                                 {
                                     string errMsg = "XML File Data Error In The Data Sets Area" + Environment.NewLine + ex.Message +
-                                        Environment.NewLine + "UUID = 0x" + temp.uuid +
-                                        Environment.NewLine + "Data Set Name = " + temp.dataSetName +
+                                        Environment.NewLine + "UUID = 0x" + uuidData.uuid +
+                                        Environment.NewLine + "Data Set Name = " + uuidData.dataSetName +
                                         Environment.NewLine + "Tag Field = " + tagField +
                                         Environment.NewLine + xmlFileName + Environment.NewLine + moduleName + Environment.NewLine;
 
@@ -404,21 +404,21 @@ namespace BTool
                     {
                         for (int i = 0; i < valueNode.Count; i++)
                         {
-                            AttrUuidValMatch.Data temp = new AttrUuidValMatch.Data();
+                            AttrUuidValMatch.Data matchData = new AttrUuidValMatch.Data();
                             
                             tagField = "Uuid (Key)";
 
-                            temp.uuid = uuidNode[i].InnerText.Replace("0x", String.Empty).Trim();
+                            matchData.uuid = uuidNode[i].InnerText.Replace("0x", String.Empty).Trim();
                             
-                            if (temp.uuid.Length == 0)
+                            if (matchData.uuid.Length == 0)
                             {
                                 rc = InvalidTagStringFound(tagField, xmlFileName, moduleName);
                                 break;
                             }
                             
-                            if ((temp.uuid.Length % 2) != 0)
+                            if ((matchData.uuid.Length % 2) != 0)
                             {
-                                rc = InvalidStringLengthFound(tagField, temp.uuid, xmlFileName, moduleName);
+                                rc = InvalidStringLengthFound(tagField, matchData.uuid, xmlFileName, moduleName);
                                 break;
                             }
 
@@ -430,17 +430,17 @@ namespace BTool
 
                             tagField = "Value (Key)";
                             
-                            temp.value = valueNode[i].InnerText.Replace("0x", String.Empty).Trim();
+                            matchData.value = valueNode[i].InnerText.Replace("0x", String.Empty).Trim();
                             
-                            if (temp.value.Length == 0)
+                            if (matchData.value.Length == 0)
                             {
                                 rc = InvalidTagStringFound(tagField, xmlFileName, moduleName);
                                 break;
                             }
                             
-                            if ((temp.value.Length % 2) != 0)
+                            if ((matchData.value.Length % 2) != 0)
                             {
-                                rc = InvalidStringLengthFound(tagField, temp.value, xmlFileName, moduleName);
+                                rc = InvalidStringLengthFound(tagField, matchData.value, xmlFileName, moduleName);
                                 break;
                             }
 
@@ -450,25 +450,25 @@ namespace BTool
                                 // Converts the value to little-endian key form, e.g. "0102"
                                 // becomes "0201". The reversal runs after the even-length check,
                                 // so the hex string always splits into whole bytes.
-                                byte[] temp1 = dataUtils.GetBytesFromString(temp.value);
-                                Array.Reverse(temp1);
+                                byte[] valueBytes = dataUtils.GetBytesFromString(matchData.value);
+                                Array.Reverse(valueBytes);
 
-                                temp.value = dataUtils.GetStringFromBytes(temp1);
+                                matchData.value = dataUtils.GetStringFromBytes(valueBytes);
                             }
 
                             tagField = "Value Description";
 
-                            temp.valueDesc = valueDescNode[i].InnerText.Trim();
+                            matchData.valueDesc = valueDescNode[i].InnerText.Trim();
 
                             tagField = "Store Data Item";
 
                             try
                             {
-                                temp.vMatchSetName = vMatchDataSetNameNode.Item(0).FirstChild.Value;
+                                matchData.vMatchSetName = vMatchDataSetNameNode.Item(0).FirstChild.Value;
                             }
                             catch
                             {
-                                temp.vMatchSetName = "Unknown Data Set Name";
+                                matchData.vMatchSetName = "Unknown Data Set Name";
                             }
                                                      
                             if (AttrUuidValMatch.dictAccess.WaitOne())
@@ -478,26 +478,26 @@ namespace BTool
                                     // The first value seen for a UUID creates its VmDict; later
                                     // values are added to it. A value repeated under one UUID
                                     // throws and is reported.
-                                    if (AttrUuidValMatch.dict.ContainsKey(temp.uuid) == false)
+                                    if (AttrUuidValMatch.dict.ContainsKey(matchData.uuid) == false)
                                     {
                                         // The inner mutex is not taken here, since all access goes
                                         // through the outer mutex that is already held.
                                         AttrUuidValMatch.VmDict vmd = new AttrUuidValMatch.VmDict();
 
-                                        vmd.dict.Add(temp.value, temp);
-                                        AttrUuidValMatch.dict.Add(temp.uuid, vmd);
+                                        vmd.dict.Add(matchData.value, matchData);
+                                        AttrUuidValMatch.dict.Add(matchData.uuid, vmd);
                                     }
                                     else
                                     {
-                                        AttrUuidValMatch.dict[temp.uuid].dict.Add(temp.value, temp);
+                                        AttrUuidValMatch.dict[matchData.uuid].dict.Add(matchData.value, matchData);
                                     }
                                 }
                                 catch (Exception ex)
                                 {
                                     string errMsg = "XML File Data Error" + Environment.NewLine + ex.Message +
-                                        Environment.NewLine + "UUID = 0x" + temp.uuid +
-                                        Environment.NewLine + "Value = 0x" + temp.value +
-                                        Environment.NewLine + "Data Set Name = " + temp.vMatchSetName +
+                                        Environment.NewLine + "UUID = 0x" + matchData.uuid +
+                                        Environment.NewLine + "Value = 0x" + matchData.value +
+                                        Environment.NewLine + "Data Set Name = " + matchData.vMatchSetName +
                                         Environment.NewLine + "Tag Field = " + tagField +
                                         Environment.NewLine + xmlFileName + Environment.NewLine + moduleName + Environment.NewLine;
 

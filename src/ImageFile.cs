@@ -78,17 +78,17 @@ namespace BTool
                 {
                     // image must be non-null: a null reference makes image.Type throw, and the
                     // catch below turns that into an error box and a false result.
-                    if (image.Type == ImageType.FORMAT_1)
+                    if (image.Type == ImageType.BIM)
                     {
-                        Image imgF1 = new Image();
-                        ret = imageHdrUtils.Read(brImage, ref imgF1, imageFilename);
-                        image = imgF1;
+                        Image imgBim = new Image();
+                        ret = imageHdrUtils.Read(brImage, ref imgBim, imageFilename);
+                        image = imgBim;
                     }
                     else if (image.Type == ImageType.MCUBOOT)
                     {
-                        ImageMCUBoot imgF2 = new ImageMCUBoot();
-                        ret = imageHdrUtils.Read(brImage, ref imgF2, imageFilename);
-                        image = imgF2;
+                        ImageMCUBoot imgMcuBoot = new ImageMCUBoot();
+                        ret = imageHdrUtils.Read(brImage, ref imgMcuBoot, imageFilename);
+                        image = imgMcuBoot;
                     }
                     else
                     {
@@ -124,7 +124,7 @@ namespace BTool
                 {
                     using (BinaryWriter bwImage = new BinaryWriter(fsImage))
                     {
-                        if (image.Type == ImageType.FORMAT_1)
+                        if (image.Type == ImageType.BIM)
                         {
                             ret = imageHdrUtils.Write(bwImage, (Image)image, imageFilename, false);
                         }
@@ -183,7 +183,7 @@ namespace BTool
         /// <summary>
         /// Picks the image class by the first four bytes and parses the file. Returns null if
         /// parsing fails. A file shorter than four bytes leaves zeros in readMagic, so it falls
-        /// through to the FORMAT_1 path.
+        /// through to the BIM path.
         /// </summary>
         public IImage AutoDetect(string imageFilename)
         {

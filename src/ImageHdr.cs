@@ -6,7 +6,7 @@ using System.Reflection.Emit;
 namespace BTool
 {
     /// <summary>
-    /// Field layout of the FORMAT_1 image header. Binary reading and writing are done by
+    /// Field layout of the BIM image header. Binary reading and writing are done by
     /// ImageHdrUtils, not by this class.
     /// </summary>
     [Serializable()]

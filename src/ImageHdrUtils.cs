@@ -844,8 +844,8 @@ namespace BTool
                 ms = new MemoryStream();
             }
             BinaryWriter bwsec = new BinaryWriter(ms);
-            byte[] singerInfoVal = securityInfo.signature.signatureInfo.signerInfo;
-            byte[] signaVal = securityInfo.signature.signatureInfo.signature;
+            byte[] signerInfoVal = securityInfo.signature.signatureInfo.signerInfo;
+            byte[] signatureVal = securityInfo.signature.signatureInfo.signature;
             //Write the signer info and signature only when the id does write any header(pservice uses these values)
             //or if update flag is true,
             if (!isHeader || update)
@@ -855,26 +855,26 @@ namespace BTool
                 bwsec.Flush();
                 // Reads key files by relative name, so they resolve against the process working
                 // directory.
-                singerInfoVal = BTool.Oad.SecSigner.GetSignerInfo("public.pem");
-                signaVal = BTool.Oad.SecSigner.GetECDsaSha64Signature(ms.ToArray(), "private.pem");
+                signerInfoVal = BTool.Oad.SecSigner.GetSignerInfo("public.pem");
+                signatureVal = BTool.Oad.SecSigner.GetECDsaSha64Signature(ms.ToArray(), "private.pem");
                 // Without update, the fresh signer info and signature are written to the file but
                 // not stored back in securityInfo.
                 if (update)
                 {
-                    securityInfo.signature.signatureInfo.signerInfo = singerInfoVal;
-                    securityInfo.signature.signatureInfo.signature = signaVal;
+                    securityInfo.signature.signatureInfo.signerInfo = signerInfoVal;
+                    securityInfo.signature.signatureInfo.signature = signatureVal;
                 }
             }
             // version and timeStampCounter always come from securityInfo. Only signer info and
             // signature may be freshly computed.
             bwImage.Write(securityInfo.signature.version);
             bwImage.Write(securityInfo.signature.timeStampCounter);
-            bwImage.Write(singerInfoVal);
+            bwImage.Write(signerInfoVal);
             // When resigning, the 64-byte signature is left out. That makes the output the byte
             // sequence to be signed.
             if (!excludeFieldsForResign)
             {
-                bwImage.Write(signaVal);
+                bwImage.Write(signatureVal);
             }
         } // END - public void Write(BinaryWriter bwImage, ImageHdr.SecurityInfo securityInfo)
 

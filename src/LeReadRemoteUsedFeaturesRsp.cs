@@ -5,7 +5,7 @@ namespace BTool
     /// </summary>
     public class LeReadRemoteUsedFeaturesRsp
     {
-        private const string moduleName = "LeSetDataLengthRsp";
+        private const string moduleName = "LeReadRemoteUsedFeaturesRsp";
 
         public struct RspInfo
         {

@@ -5,7 +5,7 @@ namespace BTool
     /// </summary>
     public class LeSetDataLengthChangeRsp
     {
-        private const string moduleName = "LeSetDataLengthRsp";
+        private const string moduleName = "LeSetDataLengthChangeRsp";
 
         public struct RspInfo
         {

@@ -81,12 +81,12 @@ namespace BTool
         /// Puts the 16-bit value in bytes 2 and 3, high byte first; 0xFFC1 gives F0 00 FF C1 04 51
         /// 40 00 B0 00 followed by six zero bytes.
         /// </summary>
-        public byte[] TiBaseUuid128Fwd(ushort uuid2)
+        public byte[] TiBaseUuid128Fwd(ushort uuid16)
         {
             // 128-bit: F000{UUID16}-0451-4000-B000-000000000000 in Big-Endian
             return new byte[]
                 {
-                    0xF0, 0x00, (byte)(uuid2 >> 8), (byte)(uuid2 & 0xFF),
+                    0xF0, 0x00, (byte)(uuid16 >> 8), (byte)(uuid16 & 0xFF),
                     0x04, 0x51, 0x40, 0x00,
                     0xB0, 0x00, 0x00, 0x00,
                     0x00, 0x00, 0x00, 0x00
@@ -97,7 +97,7 @@ namespace BTool
         /// The exact byte reversal of the forward layout, so element i here equals element 15 - i
         /// there; 0xFFC1 gives C1 FF 00 F0 as the last four bytes.
         /// </summary>
-        public byte[] TiBaseUuid128Rev(ushort uuid2)
+        public byte[] TiBaseUuid128Rev(ushort uuid16)
         {
             // 128-bit: F000{UUID16}-0451-4000-B000-000000000000 in Little-Endian
             return new byte[]
@@ -105,7 +105,7 @@ namespace BTool
                             0x00, 0x00, 0x00, 0x00,
                             0x00, 0x00, 0x00, 0xB0,
                             0x00, 0x40, 0x51, 0x04,
-                            (byte)(uuid2 & 0xFF), (byte)(uuid2 >> 8), 0x00, 0xF0
+                            (byte)(uuid16 & 0xFF), (byte)(uuid16 >> 8), 0x00, 0xF0
                 };
         }
     }

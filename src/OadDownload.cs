@@ -386,13 +386,13 @@ namespace BTool
             {
                 OadDownloadStatusCallback?.Invoke(SharedAppObjs.MsgType.Info, "OAD Send UUID Discovery", true);
 
-                HCICmds.GATT.GATT_DiscPrimaryServiceByUUID gapReq = new HCICmds.GATT.GATT_DiscPrimaryServiceByUUID();
-                gapReq.connHandle = connHandle;
-                gapReq.value = devUtils.BuildDataStr(oadUtils.TiBaseUuid128Rev(serviceDescUuid));
+                HCICmds.GATT.GATT_DiscPrimaryServiceByUUID gattReq = new HCICmds.GATT.GATT_DiscPrimaryServiceByUUID();
+                gattReq.connHandle = connHandle;
+                gattReq.value = devUtils.BuildDataStr(oadUtils.TiBaseUuid128Rev(serviceDescUuid));
                 // The timer is armed before the send, so a reply handled at once finds it running
                 // and stops it.
                 StartTimer(operationId);
-                success = devForm.sendCmds.Send(gapReq);
+                success = devForm.sendCmds.Send(gattReq);
             }
             catch (Exception ex)
             {
@@ -424,12 +424,12 @@ namespace BTool
                     OadDownloadStatusCallback?.Invoke(SharedAppObjs.MsgType.Info, "OAD Send UUID Info Discovery", true);
 
                     devForm.threadMgr.rspDataIn.attFindInfoRsp.AttFindInfoRspCallback = AttFindInfoRsp;
-                    HCICmds.GATT.GATT_DiscAllCharDescs gapReq = new HCICmds.GATT.GATT_DiscAllCharDescs();
-                    gapReq.connHandle = connHandle;
+                    HCICmds.GATT.GATT_DiscAllCharDescs gattReq = new HCICmds.GATT.GATT_DiscAllCharDescs();
+                    gattReq.connHandle = connHandle;
                     // The first handle found is used as the start of descriptor discovery.
-                    gapReq.startHandle = rspInfo.aTT_FindByTypeValueRsp.handle[0];
+                    gattReq.startHandle = rspInfo.aTT_FindByTypeValueRsp.handle[0];
                     StartTimer(Operation.GATT_DiscAllCharDescs);
-                    success = devForm.sendCmds.Send(gapReq, TxDataOut.CmdType.DiscUuidOnly);
+                    success = devForm.sendCmds.Send(gattReq, TxDataOut.CmdType.DiscUuidOnly);
                 }
                 else
                 {
@@ -457,7 +457,7 @@ namespace BTool
                     // Only the final, successful find-info event moves on. Other events leave the
                     // handler registered and wait for it.
                     if ((rspInfo.header.eventCode == (ushort)Ccodes.ATT.ATT_FindInfoRsp) // Evt_ID = 1285
-                        && (rspInfo.header.eventStatus == (byte)Ccodes.EventStatus.SUCCESS)) // Evt_Status = 26
+                        && (rspInfo.header.eventStatus == BLEEventStatus.PROCEDURECOMPLETE)) // Evt_Status = 26
                     {
                         devForm.threadMgr.rspDataIn.attFindInfoRsp.AttFindInfoRspCallback = null;
 
@@ -482,9 +482,9 @@ namespace BTool
                         else if (handleDiscovery == HandleDiscovery.Oad)
                         {
                             // evaluate the handles
-                            bool success1 = oadHandles.GetOad(devForm.attrData, connHandle, ref oadAttrInfo);
+                            bool oadHandlesFound = oadHandles.GetOad(devForm.attrData, connHandle, ref oadAttrInfo);
 
-                            if (success1)
+                            if (oadHandlesFound)
                             {
                                 // send the ConfigureImageIdentify request
                                 SendConfigureImageIdentify();
@@ -548,9 +548,9 @@ namespace BTool
                 {
                     ImageHdr.SecurityInfo securityInfo = null;
                     StartReset.StartResetData srData = new StartReset.StartResetData();
-                    // Only TIROV images carry security info for the reset payload. MCUBOOT images
+                    // Only BIM images carry security info for the reset payload. MCUBOOT images
                     // pass none.
-                    if (image.Type == ImageType.TIROV)
+                    if (image.Type == ImageType.BIM)
                     {
                         Image img = (Image)image;
 
@@ -787,10 +787,10 @@ namespace BTool
         /// </summary>
         public void ManagePairingAfterEstablish(Tuple<GAP_Authenticate, string, GapAuthenticationCompleteRsp.RspInfo> pairingInfo, object rspInfo)
         {
-            devForm.threadMgr.rspDataIn.gapPassKeyNeededRsp.GapPassKeyNeededRspCallback = (authRspInfo) =>
+            devForm.threadMgr.rspDataIn.gapPassKeyNeededRsp.GapPassKeyNeededRspCallback = (passKeyRspInfo) =>
             {
                 devForm.threadMgr.rspDataIn.gapPassKeyNeededRsp.GapPassKeyNeededRspCallback = null;
-                if (authRspInfo.success)
+                if (passKeyRspInfo.success)
                 {
                     devForm.threadMgr.rspDataIn.gapAuthenticationCompleteRsp.GapAuthenticationCompleteRspCallback = (authCompleteRspInfo) =>
                     {
@@ -1068,7 +1068,7 @@ namespace BTool
                 {
                     using (BinaryWriter binFile = new BinaryWriter(memStream))
                     {
-                        if (image.Type == ImageType.TIROV)
+                        if (image.Type == ImageType.BIM)
                         {
                             Image img = (Image)image;
                             ImageIdentify.OadMetadata oadMetadata = new ImageIdentify.OadMetadata();
@@ -1502,14 +1502,14 @@ namespace BTool
                                 break;
 
                             case (byte)ImageControl.Msg.Rsp.EnableOadImageRsp:
-                                byte status1 = 0;
-                                success = imageControlMsgs.EnableOadImageRsp(binFile, ref status1);
+                                byte enableStatus = 0;
+                                success = imageControlMsgs.EnableOadImageRsp(binFile, ref enableStatus);
                                 if (success)
                                 {
-                                    message += "Status = 0x" + status1.ToString("X2") + " (" + oadAttrInfoUtils.GetImageControlStatusStr(status1) + ")" + Environment.NewLine;
+                                    message += "Status = 0x" + enableStatus.ToString("X2") + " (" + oadAttrInfoUtils.GetImageControlStatusStr(enableStatus) + ")" + Environment.NewLine;
                                     devForm.DisplayMsg(SharedAppObjs.MsgType.Info, message);
 
-                                    if (status1 != 0)
+                                    if (enableStatus != 0)
                                     {
                                         OadDownloadStatusCallback?.Invoke(SharedAppObjs.MsgType.Error, "OAD Enable Image Failed", true);
                                         Stop();
@@ -1526,21 +1526,21 @@ namespace BTool
                                 break;
 
                             case (byte)ImageControl.Msg.Rsp.CancelOadRsp:
-                                byte status2 = 0;
-                                success = imageControlMsgs.CancelOadRsp(binFile, ref status2);
+                                byte cancelStatus = 0;
+                                success = imageControlMsgs.CancelOadRsp(binFile, ref cancelStatus);
                                 if (success)
                                 {
-                                    message += "Status = 0x" + status2.ToString("X2") + " (" + oadAttrInfoUtils.GetImageControlStatusStr(status2) + ")" + Environment.NewLine;
+                                    message += "Status = 0x" + cancelStatus.ToString("X2") + " (" + oadAttrInfoUtils.GetImageControlStatusStr(cancelStatus) + ")" + Environment.NewLine;
                                     devForm.DisplayMsg(SharedAppObjs.MsgType.Info, message);
                                 }
                                 break;
 
                             case (byte)ImageControl.Msg.Rsp.DisableOadImageBlockRsp:
-                                byte status3 = 0;
-                                success = imageControlMsgs.DisableOadImageBlockRsp(binFile, ref status3);
+                                byte disableStatus = 0;
+                                success = imageControlMsgs.DisableOadImageBlockRsp(binFile, ref disableStatus);
                                 if (success)
                                 {
-                                    message += "Status = 0x" + status3.ToString("X2") + " (" + oadAttrInfoUtils.GetImageControlStatusStr(status3) + ")" + Environment.NewLine;
+                                    message += "Status = 0x" + disableStatus.ToString("X2") + " (" + oadAttrInfoUtils.GetImageControlStatusStr(disableStatus) + ")" + Environment.NewLine;
                                     devForm.DisplayMsg(SharedAppObjs.MsgType.Info, message);
                                 }
                                 break;
@@ -1551,11 +1551,11 @@ namespace BTool
                                 break;
 
                             case (byte)ImageControl.Msg.Rsp.GetOadImageStatusRsp:
-                                byte status4 = 0;
-                                success = imageControlMsgs.GetOadImageStatusRsp(binFile, ref status4);
+                                byte imageStatus = 0;
+                                success = imageControlMsgs.GetOadImageStatusRsp(binFile, ref imageStatus);
                                 if (success)
                                 {
-                                    message += "Status = 0x" + status4.ToString("X2") + " (" + oadAttrInfoUtils.GetImageControlStatusStr(status4) + ")" + Environment.NewLine;
+                                    message += "Status = 0x" + imageStatus.ToString("X2") + " (" + oadAttrInfoUtils.GetImageControlStatusStr(imageStatus) + ")" + Environment.NewLine;
                                     devForm.DisplayMsg(SharedAppObjs.MsgType.Info, message);
                                 }
                                 break;
@@ -1586,24 +1586,24 @@ namespace BTool
                                 break;
 
                             case (byte)ImageControl.Msg.Rsp.ImageBlockWriteRsp:
-                                byte status5 = 0;
+                                byte blockWriteStatus = 0;
                                 uint reqBlockNum = 0;
-                                success = imageControlMsgs.ImageBlockWriteRsp(binFile, ref status5, ref reqBlockNum);
+                                success = imageControlMsgs.ImageBlockWriteRsp(binFile, ref blockWriteStatus, ref reqBlockNum);
                                 if (success)
                                 {
                                     // OAD_SUCCESS
-                                    if (status5 == 0)
+                                    if (blockWriteStatus == 0)
                                     {
                                         ImageBlockRsp(reqBlockNum);
                                     }
                                     // OAD_DL_COMPLETE
-                                    else if (status5 == 14)
+                                    else if (blockWriteStatus == 14)
                                     {
                                         // The device has ended the session on its side, so a later
                                         // user cancel sends nothing.
                                         sendOadCancelCmd = false;
 
-                                        message += "Status = 0x" + status5.ToString("X2") + " (" + oadAttrInfoUtils.GetImageControlStatusStr(status5) + ")" + Environment.NewLine;
+                                        message += "Status = 0x" + blockWriteStatus.ToString("X2") + " (" + oadAttrInfoUtils.GetImageControlStatusStr(blockWriteStatus) + ")" + Environment.NewLine;
                                         devForm.DisplayMsg(SharedAppObjs.MsgType.Info, message);
 
                                         OadDownloadStatusCallback?.Invoke(SharedAppObjs.MsgType.Info, "OAD Download Complete", true);
@@ -1630,7 +1630,7 @@ namespace BTool
                                         // session on the device, so no cancel is sent afterwards.
                                         sendOadCancelCmd = false;
 
-                                        message += "Status = 0x" + status5.ToString("X2") + " (" + oadAttrInfoUtils.GetImageControlStatusStr(status5) + ")" + Environment.NewLine;
+                                        message += "Status = 0x" + blockWriteStatus.ToString("X2") + " (" + oadAttrInfoUtils.GetImageControlStatusStr(blockWriteStatus) + ")" + Environment.NewLine;
                                         devForm.DisplayMsg(SharedAppObjs.MsgType.Info, message);
 
                                         OadDownloadStatusCallback?.Invoke(SharedAppObjs.MsgType.Error, "OAD Download Failed", true);
@@ -1667,24 +1667,24 @@ namespace BTool
 
         private bool SendGATTWriteCharValue(UInt16 myConnHandle, UInt16 handle, string value)
         {
-            HCICmds.GATT.GATT_WriteCharValue GapReq = new HCICmds.GATT.GATT_WriteCharValue();
-            GapReq.connHandle = myConnHandle;
-            GapReq.handle = handle;
-            GapReq.value = value;
+            HCICmds.GATT.GATT_WriteCharValue gattReq = new HCICmds.GATT.GATT_WriteCharValue();
+            gattReq.connHandle = myConnHandle;
+            gattReq.handle = handle;
+            gattReq.value = value;
             StartTimer(Operation.GATT_WriteCharValue);
-            return (devForm.sendCmds.Send(GapReq));
+            return (devForm.sendCmds.Send(gattReq));
         }
 
         private bool SendGATTWriteLongCharValue(UInt16 myConnHandle, UInt16 handle, string value)
         {
-            HCICmds.GATT.GATT_WriteLongCharValue GapReq = new HCICmds.GATT.GATT_WriteLongCharValue();
-            GapReq.connHandle = myConnHandle;
-            GapReq.handle = handle;
-            GapReq.offset = 0x0000;
-            GapReq.value = value;
+            HCICmds.GATT.GATT_WriteLongCharValue gattReq = new HCICmds.GATT.GATT_WriteLongCharValue();
+            gattReq.connHandle = myConnHandle;
+            gattReq.handle = handle;
+            gattReq.offset = 0x0000;
+            gattReq.value = value;
 
             StartTimer(Operation.GATT_WriteLongCharValue);
-            return (devForm.sendCmds.Send(GapReq));
+            return (devForm.sendCmds.Send(gattReq));
         }
 
         private bool SendGATTWriteNoRsp(Operation writeOperation, UInt16 myConnHandle, UInt16 handle, string value)
@@ -1836,7 +1836,7 @@ namespace BTool
         /// Signs the image only when it carries security info and the Secure1 type is requested. In
         /// every other case, and on any error, it returns false.
         /// </summary>
-        public bool UpdateSignaure(Image image, OadAttrInfo.SecurityType oadSecurityType)
+        public bool UpdateSignature(Image image, OadAttrInfo.SecurityType oadSecurityType)
         {
             bool updatedSigned = false;
             ImageHdr.SecurityInfo securityInfo = null;

@@ -34,7 +34,7 @@ namespace BTool
                 // The walk depends on the dictionary's enumeration order matching handle order. A
                 // 2902 descriptor is credited to the most recent matching characteristic, and only
                 // to the first one found after it.
-                Characteristic Char = Characteristic.Searching;
+                Characteristic pendingChar = Characteristic.Searching;
                 foreach (KeyValuePair<string, AttrData.DataAttr> sPair in attrData.attrDict)
                 {
                     AttrData.DataAttr dataAttr = sPair.Value;
@@ -43,17 +43,17 @@ namespace BTool
                         // A later entry with the same UUID overwrites the handle found earlier.
                         if (dataAttr.uuidHex == oadAttrInfo.imageIdentify.charCfgInfo.uuid)
                         {
-                            Char = Characteristic.Identify;
+                            pendingChar = Characteristic.Identify;
                             oadAttrInfo.imageIdentify.charCfgInfo.handle = dataAttr.handle;
                         }
                         else if (dataAttr.uuidHex == oadAttrInfo.imageBlock.charCfgInfo.uuid)
                         {
-                            Char = Characteristic.Block;
+                            pendingChar = Characteristic.Block;
                             oadAttrInfo.imageBlock.charCfgInfo.handle = dataAttr.handle;
                         }
                         else if (dataAttr.uuidHex == oadAttrInfo.imageControl.charCfgInfo.uuid)
                         {
-                            Char = Characteristic.Control;
+                            pendingChar = Characteristic.Control;
                             oadAttrInfo.imageControl.charCfgInfo.handle = dataAttr.handle;
                         }
                         else
@@ -61,7 +61,7 @@ namespace BTool
                             // After a descriptor is taken, the state returns to Searching. Any
                             // further 2902 entries are then ignored until another known
                             // characteristic appears.
-                            switch (Char)
+                            switch (pendingChar)
                             {
                                 case Characteristic.Searching:
                                     break;
@@ -69,21 +69,21 @@ namespace BTool
                                     if (dataAttr.uuidHex == "2902")
                                     {
                                         oadAttrInfo.imageIdentify.charCfgInfo.cfgHandle = dataAttr.handle;
-                                        Char = Characteristic.Searching;
+                                        pendingChar = Characteristic.Searching;
                                     }
                                     break;
                                 case Characteristic.Block:
                                     if (dataAttr.uuidHex == "2902")
                                     {
                                         oadAttrInfo.imageBlock.charCfgInfo.cfgHandle = dataAttr.handle;
-                                        Char = Characteristic.Searching;
+                                        pendingChar = Characteristic.Searching;
                                     }
                                     break;
                                 case Characteristic.Control:
                                     if (dataAttr.uuidHex == "2902")
                                     {
                                         oadAttrInfo.imageControl.charCfgInfo.cfgHandle = dataAttr.handle;
-                                        Char = Characteristic.Searching;
+                                        pendingChar = Characteristic.Searching;
                                         retVal = true;
                                     }
                                     break;

@@ -86,17 +86,17 @@ namespace BTool
         /// <summary>
         /// F000xxxx-0451-4000-B000-000000000000, most significant byte first.
         /// </summary>
-        public byte[] TiBaseUuid128Fwd(ushort uuid2)
+        public byte[] TiBaseUuid128Fwd(ushort uuid16)
         {
-            return oadAttrInfoUtils.TiBaseUuid128Fwd(uuid2);
+            return oadAttrInfoUtils.TiBaseUuid128Fwd(uuid16);
         }
 
         /// <summary>
         /// The same UUID least significant byte first, as it goes over the air.
         /// </summary>
-        public byte[] TiBaseUuid128Rev(ushort uuid2)
+        public byte[] TiBaseUuid128Rev(ushort uuid16)
         {
-            return oadAttrInfoUtils.TiBaseUuid128Rev(uuid2);
+            return oadAttrInfoUtils.TiBaseUuid128Rev(uuid16);
         }
 
         /// <summary>

@@ -13,7 +13,5 @@ namespace BTool {
 	public enum ImageType {
 		BIM = 0,
 		MCUBOOT = 1,
-		FORMAT_1 = BIM,
-		TIROV = BIM,
 	}
 }

@@ -448,15 +448,15 @@ namespace BTool
                 // count of zero.
                 if (obj.numRequests > 5)
                 {
-                    string inValidHandleMsg = "Invalid Value Entry " + "'" + obj.numRequests.ToString() + "'"
+                    string invalidCountMsg = "Invalid Value Entry " + "'" + obj.numRequests.ToString() + "'"
                             + System.Environment.NewLine
                             + "Valid Range Is 1 to " + 5.ToString() + System.Environment.NewLine;
-                    msgBox.UserMsgBox(SharedObjects.mainWin, MsgBox.MsgTypes.Error, inValidHandleMsg, moduleName);
+                    msgBox.UserMsgBox(SharedObjects.mainWin, MsgBox.MsgTypes.Error, invalidCountMsg, moduleName);
                     rc = false;
                 }
                 else
                 {
-                    int totalElements = 0;
+                    int totalBytes = 0;
                     Element[] elem = new Element[5];
                     if (obj.numRequests > 0)
                     {
@@ -465,13 +465,13 @@ namespace BTool
                         // loop, so the command is never sent with a partial element list.
                         for (int element = 0; element < obj.numRequests; element++)
                         {
-                            totalElements += sizeof(byte);
-                            totalElements += sizeof(ushort);
-                            totalElements += sizeof(ushort);
+                            totalBytes += sizeof(byte);
+                            totalBytes += sizeof(ushort);
+                            totalBytes += sizeof(ushort);
                             // The converted bytes are kept in elem so the second pass writes
                             // exactly what was checked here and does not parse the string again.
-                            elem[element].temp = devUtils.String2Bytes_LSBMSB(obj.writeElement[element].value, 16);
-                            if (elem[element].temp == null)
+                            elem[element].valueBytes = devUtils.String2Bytes_LSBMSB(obj.writeElement[element].value, 16);
+                            if (elem[element].valueBytes == null)
                             {
                                 DisplayInvalidValue(obj.writeElement[element].value);
                                 rc = false;
@@ -479,7 +479,7 @@ namespace BTool
                             }
                             else
                             {
-                                totalElements += elem[element].temp.Length;
+                                totalBytes += elem[element].valueBytes.Length;
                             }
                         }
                     }
@@ -500,7 +500,7 @@ namespace BTool
                                 // The length is taken from the converted bytes rather than from
                                 // the user's entry. It is stored back into the caller's write
                                 // element, so obj reflects what went on the wire.
-                                obj.writeElement[element].valueLen = (byte)elem[element].temp.Length;
+                                obj.writeElement[element].valueLen = (byte)elem[element].valueBytes.Length;
                                 // Each element is laid out as length, handle, offset, then the
                                 // value bytes. For a two-byte value the length byte is 2 and the
                                 // two value bytes follow the offset.
@@ -511,7 +511,7 @@ namespace BTool
                                 // its offset.
                                 if (obj.writeElement[element].valueLen > 0)
                                 {
-                                    swpayload.Write(elem[element].temp);
+                                    swpayload.Write(elem[element].valueBytes);
                                 }
                             }
                         }
@@ -783,38 +783,38 @@ namespace BTool
                 // Builds the permission byte, one bit per flag: read 0x01, write 0x02, authenRead
                 // 0x04, authenWrite 0x08, authorRead 0x10, authorWrite 0x20, encryptRead 0x40,
                 // encryptWrite 0x80. For example, read plus write plus authenRead gives 0x07.
-                byte temp = 0;
+                byte permissions = 0;
                 if (obj.read == EnableDisable.Enable)
                 {
-                    temp |= 0x01;
+                    permissions |= 0x01;
                 }
                 if (obj.write == EnableDisable.Enable)
                 {
-                    temp |= 0x02;
+                    permissions |= 0x02;
                 }
                 if (obj.authenRead == EnableDisable.Enable)
                 {
-                    temp |= 0x04;
+                    permissions |= 0x04;
                 }
                 if (obj.authenWrite == EnableDisable.Enable)
                 {
-                    temp |= 0x08;
+                    permissions |= 0x08;
                 }
                 if (obj.authorRead == EnableDisable.Enable)
                 {
-                    temp |= 0x10;
+                    permissions |= 0x10;
                 }
                 if (obj.authorWrite == EnableDisable.Enable)
                 {
-                    temp |= 0x20;
+                    permissions |= 0x20;
                 }
                 if (obj.encryptRead == EnableDisable.Enable)
                 {
-                    temp |= 0x40;
+                    permissions |= 0x40;
                 }
                 if (obj.encryptWrite == EnableDisable.Enable)
                 {
-                    temp |= 0x80;
+                    permissions |= 0x80;
                 }
 
                 using (MemoryStream spayload = new MemoryStream())
@@ -827,7 +827,7 @@ namespace BTool
                     {
                         return rc;
                     }
-                    swpayload.Write(temp);
+                    swpayload.Write(permissions);
                     payload.AddRange(spayload.ToArray());
                 }
                 rc = SendCmd(obj, payload);

@@ -324,7 +324,7 @@ namespace BTool
                     {
                         // The three PHY selections are packed into one mask byte, and that byte is
                         // written first, before paramId.
-                        binaryWriter.Write(GetInitInitPhyMask((Byte)obj.phy1M, (Byte)obj.phy2M, (Byte)obj.phyCoded));
+                        binaryWriter.Write(GetInitPhyMask((Byte)obj.phy1M, (Byte)obj.phy2M, (Byte)obj.phyCoded));
                         binaryWriter.Write((Byte)obj.paramId);
 
                         // Only one value follows paramId, and its field is chosen by paramId. The
@@ -436,7 +436,7 @@ namespace BTool
                         {
                             binaryWriter.Write((Byte)obj.peerAddressType);
                             binaryWriter.Write(peerAddress);
-                            binaryWriter.Write(GetInitInitPhyMask((Byte)obj.initPhy1M, (Byte)obj.initPhy2M, (Byte)obj.initPhyCoded));
+                            binaryWriter.Write(GetInitPhyMask((Byte)obj.initPhy1M, (Byte)obj.initPhy2M, (Byte)obj.initPhyCoded));
                             binaryWriter.Write(obj.timeout);
                             parametersPKG.AddRange(memoryStream.ToArray());
                         }
@@ -468,7 +468,7 @@ namespace BTool
                 {
                     using (BinaryWriter binaryWriter = new BinaryWriter(memoryStream))
                     {
-                        binaryWriter.Write(GetInitInitPhyMask((Byte)obj.initPhy1M, (Byte)obj.initPhy2M, (Byte)obj.initPhyCoded));
+                        binaryWriter.Write(GetInitPhyMask((Byte)obj.initPhy1M, (Byte)obj.initPhy2M, (Byte)obj.initPhyCoded));
                         binaryWriter.Write(obj.timeout);
                         parametersPKG.AddRange(memoryStream.ToArray());
                     }

@@ -419,7 +419,7 @@ namespace BTool
         }
 
         //***** Send String Option *****
-        private bool LoadString2Bytes(ref List<byte> data, ref int index, ref bool dataErr, string dataStr, string cmdName, int expectedLen)
+        private bool LoadString2Bytes(ref List<byte> data, ref int index, ref bool dataErr, string dataStr, string fieldName, int expectedLen)
         {
             bool bldRc = true;
             byte[] fldData = devUtils.String2Bytes_LSBMSB(dataStr, 16);
@@ -427,7 +427,7 @@ namespace BTool
             //Check Data Entry
             if (fldData == null)
             {
-                string exMsg = "Invalid " + cmdName + " Entry" + Environment.NewLine +
+                string exMsg = "Invalid " + fieldName + " Entry" + Environment.NewLine +
                     "'" + dataStr + "'" + Environment.NewLine +
                     "Format Is 00:00...." + Environment.NewLine;
 
@@ -439,7 +439,7 @@ namespace BTool
             else
             {
                 //Display Error Message
-                string exMsg = "Invalid " + cmdName + " Length = " + fldData.Length.ToString("D") + Environment.NewLine +
+                string exMsg = "Invalid " + fieldName + " Length = " + fldData.Length.ToString("D") + Environment.NewLine +
                 "Length must be " + expectedLen.ToString("D") + Environment.NewLine;
 
                 msgBox.UserMsgBox(SharedObjects.mainWin, MsgBox.MsgTypes.Error, exMsg, moduleName);
@@ -453,7 +453,7 @@ namespace BTool
         /// Same checks as the overload above, but valid bytes go straight to the writer. An
         /// expectedLen of 0 accepts any length.
         /// </summary>
-        private bool LoadString2Bytes(BinaryWriter bwData, string dataStr, string cmdName, int expectedLen)
+        private bool LoadString2Bytes(BinaryWriter bwData, string dataStr, string fieldName, int expectedLen)
         {
             bool bldRc = true;
             byte[] fldData = devUtils.String2Bytes_LSBMSB(dataStr, 16);
@@ -461,7 +461,7 @@ namespace BTool
             //Check Data Entry
             if (fldData == null)
             {
-                string exMsg = "Invalid " + cmdName + " Entry" + Environment.NewLine +
+                string exMsg = "Invalid " + fieldName + " Entry" + Environment.NewLine +
                     "'" + dataStr + "'" + Environment.NewLine +
                     "Format Is 00:00...." + Environment.NewLine;
 
@@ -476,7 +476,7 @@ namespace BTool
             else
             {
                 //Display Error Message
-                string exMsg = "Invalid " + cmdName + " Length = " + fldData.Length.ToString("D") + Environment.NewLine +
+                string exMsg = "Invalid " + fieldName + " Length = " + fldData.Length.ToString("D") + Environment.NewLine +
                 "Length must be " + expectedLen.ToString("D") + Environment.NewLine;
 
                 msgBox.UserMsgBox(SharedObjects.mainWin, MsgBox.MsgTypes.Error, exMsg, moduleName);
@@ -585,7 +585,7 @@ namespace BTool
         /// A flag counts only when it is exactly 1; any other value, such as 2, leaves its bit
         /// clear. For example, (1, 0, 1) gives 0x05.
         /// </summary>
-        private byte GetInitInitPhyMask(byte initPhy1M, byte initPhy2M, byte initPhyCoded)
+        private byte GetInitPhyMask(byte initPhy1M, byte initPhy2M, byte initPhyCoded)
         {
             byte Mask = 0x00;
 
@@ -824,7 +824,7 @@ namespace BTool
         //***** Supporting Structures *****
         public struct Element
         {
-            public byte[] temp;
+            public byte[] valueBytes;
         }
     }
 }

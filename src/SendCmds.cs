@@ -429,14 +429,14 @@ namespace BTool
                 // The address text is turned into bytes least significant first, the order the
                 // controller expects, so a typed address such as 11:22:33:44:55:66 goes out
                 // beginning with 0x66. A null result means the text could not be parsed at all.
-                Byte[] txData = devUtils.String2BDA_LSBMSB(obj.bleDevAddr);
-                if (txData == null)
+                Byte[] bdAddr = devUtils.String2BDA_LSBMSB(obj.bleDevAddr);
+                if (bdAddr == null)
                 {
                     success = HandleInvalidAddress(obj.bleDevAddr);
                 }
-                else if (txData.Length != 6)
+                else if (bdAddr.Length != 6)
                 {
-                    success = HandleInvalidAddrLength(txData.Length, 6);
+                    success = HandleInvalidAddrLength(bdAddr.Length, 6);
                 }
                 else
                 {
@@ -445,7 +445,7 @@ namespace BTool
                     using(MemoryStream ms = new MemoryStream())
                     using (BinaryWriter _bw = new BinaryWriter(ms))
                     {
-                        _bw.Write(txData);
+                        _bw.Write(bdAddr);
                         data.AddRange(ms.ToArray());
                     }
 

@@ -291,7 +291,7 @@ namespace BTool.Tests
             Environment.CurrentDirectory = AppDomain.CurrentDomain.BaseDirectory;
             image.imageHdr.versionInfo.appMinor++;
             Assert.False(Verify(ToBytes(image, true), securityInfo.signature.signatureInfo.signature));
-            Assert.True(new OadDownload(null).UpdateSignaure(image, OadAttrInfo.SecurityType.Secure1));
+            Assert.True(new OadDownload(null).UpdateSignature(image, OadAttrInfo.SecurityType.Secure1));
             Assert.True(Verify(ToBytes(image, true), securityInfo.signature.signatureInfo.signature));
         }
 

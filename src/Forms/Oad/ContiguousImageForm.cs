@@ -95,12 +95,12 @@ namespace BTool.Forms.Oad
             displayUtils.CheckHexKeyPress(sender, e);
         }
 
-        private void ValidatingError(string inputName, System.ComponentModel.CancelEventArgs e, Exception e2)
+        private void ValidatingError(string inputName, System.ComponentModel.CancelEventArgs e, Exception ex)
         {
             // Cancelling keeps focus in the box until the entry is corrected.
             e.Cancel = true;
             string msg = "Error Processing " + inputName + " Entry" + Environment.NewLine +
-                         e2.Message + Environment.NewLine;
+                         ex.Message + Environment.NewLine;
             msgBox.UserMsgBox(this, MsgBox.MsgTypes.Error, msg, moduleName);
         }
 

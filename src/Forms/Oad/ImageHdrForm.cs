@@ -179,7 +179,7 @@ namespace BTool.Forms.Oad
             ImageHdr.SecurityInfo securityInfo = null;
             if (imageHdrUtils.FindSecurityInfo(image, ref securityInfo) && (securityInfo != null)
                 && !SignedBytes().SequenceEqual(signedBytes)
-                && !new OadDownload(devForm).UpdateSignaure(image, OadAttrInfo.SecurityType.Secure1))
+                && !new OadDownload(devForm).UpdateSignature(image, OadAttrInfo.SecurityType.Secure1))
             {
                 return;
             }

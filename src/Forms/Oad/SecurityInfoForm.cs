@@ -132,10 +132,10 @@ namespace BTool.Forms.Oad
             displayUtils.CheckHexKeyPress(sender, e);
         }
 
-        private void ValidatingError(string inputName, Exception e2)
+        private void ValidatingError(string inputName, Exception ex)
         {
             string msg = "Error Processing " + inputName + " Entry" + Environment.NewLine +
-                e2.Message + Environment.NewLine;
+                ex.Message + Environment.NewLine;
 
             msgBox.UserMsgBox(SharedObjects.mainWin, MsgBox.MsgTypes.Error, msg, moduleName);
         }
@@ -268,9 +268,9 @@ namespace BTool.Forms.Oad
                         }
                     }
                 }
-                catch (Exception e2)
+                catch (Exception ex)
                 {
-                    ValidatingError(inputName, e2);
+                    ValidatingError(inputName, ex);
                     isValid = false;
                 }
             }
@@ -315,10 +315,10 @@ namespace BTool.Forms.Oad
                         hexData = dataUtils.GetHexBytes(tempStr, null);
                     }
                 }
-                catch (Exception e2)
+                catch (Exception ex)
                 {
                     string msg = "Error Processing " + inputName + " Entry" + Environment.NewLine +
-                        e2.Message + Environment.NewLine;
+                        ex.Message + Environment.NewLine;
 
                     msgBox.UserMsgBox(SharedObjects.mainWin, MsgBox.MsgTypes.Error, msg, moduleName);
 

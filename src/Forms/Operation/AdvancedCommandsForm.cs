@@ -746,10 +746,10 @@ namespace BTool.Forms.Operation
                     case "UTIL_ForceBoot":
                         // This text is logged as a warning before the dialog, so the log records
                         // the prompt even if the user cancels.
-                        String tmpStrU = "This Command Will Invalidate The Image On The Device" + System.Environment.NewLine + "Do You Wish To Send The Command?" + System.Environment.NewLine;
-                        if (DisplayMsgCallback != null) DisplayMsgCallback(SharedAppObjs.MsgType.Warning, tmpStrU);
+                        String forceBootMsg = "This Command Will Invalidate The Image On The Device" + System.Environment.NewLine + "Do You Wish To Send The Command?" + System.Environment.NewLine;
+                        if (DisplayMsgCallback != null) DisplayMsgCallback(SharedAppObjs.MsgType.Warning, forceBootMsg);
                         /// User Verify
-                        if (msgBox.UserMsgBox(GaldaRo.SharedObjects.mainWin, GaldaRo.MsgBox.MsgTypes.Warning, GaldaRo.MsgBox.MsgButtons.OkCancel, GaldaRo.MsgBox.MsgResult.OK, tmpStrU, moduleName) == GaldaRo.MsgBox.MsgResult.OK)
+                        if (msgBox.UserMsgBox(GaldaRo.SharedObjects.mainWin, GaldaRo.MsgBox.MsgTypes.Warning, GaldaRo.MsgBox.MsgButtons.OkCancel, GaldaRo.MsgBox.MsgResult.OK, forceBootMsg, moduleName) == GaldaRo.MsgBox.MsgResult.OK)
                         {
                             if (DisplayMsgCallback != null) DisplayMsgCallback(SharedAppObjs.MsgType.Info, "User Selected OK" + System.Environment.NewLine);
 
@@ -758,29 +758,29 @@ namespace BTool.Forms.Operation
                             {
                                 // On success the device is expected not to answer. The
                                 // instructions tell the user to run the serial bootloader next.
-                                tmpStrU = "Command Sent" + System.Environment.NewLine;
-                                tmpStrU += System.Environment.NewLine;
-                                tmpStrU += "There Should Be No Response To This Command" + System.Environment.NewLine;
-                                tmpStrU += "(If There Is A Response -> There Is No BootLoader On The Device)" + System.Environment.NewLine;
-                                tmpStrU += System.Environment.NewLine;
-                                tmpStrU += "After Noting That There Is No Response" + System.Environment.NewLine;
-                                tmpStrU += "Start The 'Serial Bootloader' Tool To Download The New Firmware" + System.Environment.NewLine;
-                                tmpStrU += System.Environment.NewLine;
-                                tmpStrU += "You May Close BTool Now" + System.Environment.NewLine;
-                                tmpStrU += "<Or>" + System.Environment.NewLine;
-                                tmpStrU += "You Can 'Close Device' Then 'Start Device' In BTool After The Serial Bootloader Is Complete" + System.Environment.NewLine;
+                                forceBootMsg = "Command Sent" + System.Environment.NewLine;
+                                forceBootMsg += System.Environment.NewLine;
+                                forceBootMsg += "There Should Be No Response To This Command" + System.Environment.NewLine;
+                                forceBootMsg += "(If There Is A Response -> There Is No BootLoader On The Device)" + System.Environment.NewLine;
+                                forceBootMsg += System.Environment.NewLine;
+                                forceBootMsg += "After Noting That There Is No Response" + System.Environment.NewLine;
+                                forceBootMsg += "Start The 'Serial Bootloader' Tool To Download The New Firmware" + System.Environment.NewLine;
+                                forceBootMsg += System.Environment.NewLine;
+                                forceBootMsg += "You May Close BTool Now" + System.Environment.NewLine;
+                                forceBootMsg += "<Or>" + System.Environment.NewLine;
+                                forceBootMsg += "You Can 'Close Device' Then 'Start Device' In BTool After The Serial Bootloader Is Complete" + System.Environment.NewLine;
                                 /// Log
-                                if (DisplayMsgCallback != null) DisplayMsgCallback(SharedAppObjs.MsgType.Warning, tmpStrU);
+                                if (DisplayMsgCallback != null) DisplayMsgCallback(SharedAppObjs.MsgType.Warning, forceBootMsg);
                                 /// User Alert
-                                msgBox.UserMsgBox(GaldaRo.MsgBox.MsgTypes.Info, tmpStrU, moduleName);
+                                msgBox.UserMsgBox(GaldaRo.MsgBox.MsgTypes.Info, forceBootMsg, moduleName);
                             }
                             else
                             {
-                                tmpStrU = "Command Failed" + System.Environment.NewLine + "Serial Bootloader Setup Failed" + System.Environment.NewLine;
+                                forceBootMsg = "Command Failed" + System.Environment.NewLine + "Serial Bootloader Setup Failed" + System.Environment.NewLine;
                                 /// Log
-                                if (DisplayMsgCallback != null) DisplayMsgCallback(SharedAppObjs.MsgType.Error, tmpStrU);
+                                if (DisplayMsgCallback != null) DisplayMsgCallback(SharedAppObjs.MsgType.Error, forceBootMsg);
                                 /// User Alert
-                                msgBox.UserMsgBox(GaldaRo.MsgBox.MsgTypes.Error, tmpStrU, moduleName);
+                                msgBox.UserMsgBox(GaldaRo.MsgBox.MsgTypes.Error, forceBootMsg, moduleName);
                             }
                         }
                         else
@@ -788,11 +788,11 @@ namespace BTool.Forms.Operation
                             // Cancel sends nothing. It logs the choice and tells the user the
                             // operation was aborted.
                             if (DisplayMsgCallback != null) DisplayMsgCallback(SharedAppObjs.MsgType.Info, "User Selected Cancel" + System.Environment.NewLine);
-                            tmpStrU = "Operation Aborted" + System.Environment.NewLine;
+                            forceBootMsg = "Operation Aborted" + System.Environment.NewLine;
                             /// Log
-                            if (DisplayMsgCallback != null) DisplayMsgCallback(SharedAppObjs.MsgType.Info, tmpStrU);
+                            if (DisplayMsgCallback != null) DisplayMsgCallback(SharedAppObjs.MsgType.Info, forceBootMsg);
                             /// User Alert
-                            msgBox.UserMsgBox(GaldaRo.MsgBox.MsgTypes.Info, tmpStrU, moduleName);
+                            msgBox.UserMsgBox(GaldaRo.MsgBox.MsgTypes.Info, forceBootMsg, moduleName);
                         }
                         break;
                     case "Complex_GAP_Config_SetParameter":
@@ -928,11 +928,11 @@ namespace BTool.Forms.Operation
                             }
                             catch (Exception ex)
                             {
-                                String tmpStr = "Problem Sending Command" + System.Environment.NewLine +
+                                String errMsg = "Problem Sending Command" + System.Environment.NewLine +
                                                   ex.Message + System.Environment.NewLine +
                                                   "Command = " + cmdPkt.ToString() +
                                                   System.Environment.NewLine;
-                                msgBox.UserMsgBox(GaldaRo.SharedObjects.mainWin, GaldaRo.MsgBox.MsgTypes.Error, tmpStr, moduleName);
+                                msgBox.UserMsgBox(GaldaRo.SharedObjects.mainWin, GaldaRo.MsgBox.MsgTypes.Error, errMsg, moduleName);
                                 sent = false;
                             }
                         }
@@ -964,10 +964,10 @@ namespace BTool.Forms.Operation
             // 0xFF is 255, so the buffer holds 255 bytes. Indices run 0 to 254 and values run 0x00
             // to 0xFE; no byte equals 0xFF. The (byte)i cast cannot wrap because i never passes
             // 254.
-            byte dataValue = ((byte)0xFF);
+            byte dataLength = 0xFF;
 
-            data = new byte[dataValue];
-            for (int i = 0; i < dataValue; i++)
+            data = new byte[dataLength];
+            for (int i = 0; i < dataLength; i++)
             {
                 data[i] = (byte)i;
             }

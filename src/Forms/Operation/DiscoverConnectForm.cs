@@ -585,12 +585,12 @@ namespace BTool.Forms.Operation
             }
         }
 
-        public void DisplayReadPhyInfo(HCIReplies.HCI_CommandCompleteEvent.LE_ReadPhyRsp lE_ReadPhyRsp, byte status)
+        public void DisplayReadPhyInfo(HCIReplies.HCI_CommandCompleteEvent.LE_ReadPhyRsp readPhyRsp, byte status)
         {
-            string msg = "Read PHY 0x" + lE_ReadPhyRsp.handle.ToString("X4") + ": " + StatusText(status);
+            string msg = "Read PHY 0x" + readPhyRsp.handle.ToString("X4") + ": " + StatusText(status);
             if (status == Success)
             {
-                scanConnForm.lblPhyInfo.Text = "Tx PHY: " + PhyName(lE_ReadPhyRsp.txPhy) + "  Rx PHY: " + PhyName(lE_ReadPhyRsp.rxPhy);
+                scanConnForm.lblPhyInfo.Text = "Tx PHY: " + PhyName(readPhyRsp.txPhy) + "  Rx PHY: " + PhyName(readPhyRsp.rxPhy);
                 msg += ", " + scanConnForm.lblPhyInfo.Text;
             }
             DisplayMsg(status == Success ? SharedAppObjs.MsgType.Info : SharedAppObjs.MsgType.Warning, msg);
@@ -601,9 +601,8 @@ namespace BTool.Forms.Operation
             DisplayMsg(status == Success ? SharedAppObjs.MsgType.Info : SharedAppObjs.MsgType.Warning, "Set PHY: " + StatusText(status));
         }
 
-        public void DisplayHCI_LE_PhyUpdateCompleteEvent(HCIReplies.HCI_LE_GenericReportEvent.HCI_LE_PhyUpdateCompleteEvent hCI_LE_PhyUpdateCompleteEvent)
+        public void DisplayHCI_LE_PhyUpdateCompleteEvent(HCIReplies.HCI_LE_GenericReportEvent.HCI_LE_PhyUpdateCompleteEvent phyUpdate)
         {
-            HCIReplies.HCI_LE_GenericReportEvent.HCI_LE_PhyUpdateCompleteEvent phyUpdate = hCI_LE_PhyUpdateCompleteEvent;
             string msg = "PHY Update 0x" + phyUpdate.handle.ToString("X4") + ": " + StatusText(phyUpdate.status);
             if (phyUpdate.status == Success)
             {

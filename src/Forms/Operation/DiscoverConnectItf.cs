@@ -58,8 +58,8 @@ namespace BTool.Forms.Operation
         /// PHY results arrive as an HCI command-complete reply with its status byte, a status-only
         /// reply, or a PHY update event.
         /// </summary>
-        void DisplayReadPhyInfo(HCIReplies.HCI_CommandCompleteEvent.LE_ReadPhyRsp lE_ReadPhyRsp, byte status);
+        void DisplayReadPhyInfo(HCIReplies.HCI_CommandCompleteEvent.LE_ReadPhyRsp readPhyRsp, byte status);
         void DisplaySetPhyInfo(byte status);
-        void DisplayHCI_LE_PhyUpdateCompleteEvent(HCIReplies.HCI_LE_GenericReportEvent.HCI_LE_PhyUpdateCompleteEvent hCI_LE_PhyUpdateCompleteEvent);
+        void DisplayHCI_LE_PhyUpdateCompleteEvent(HCIReplies.HCI_LE_GenericReportEvent.HCI_LE_PhyUpdateCompleteEvent phyUpdate);
     }
 }

@@ -663,7 +663,7 @@ namespace BTool.Forms.Operation
     }
     
     //------------------------------------------------------------------------------------
-    public void OadDownloadComplete(bool status)
+    public void OadDownloadComplete(bool success)
     {
       // This completion is also marshalled to the UI thread. If Invoke fails, for example while
       // the form is closing, the completion is dropped and the controls are left as they were.
@@ -671,7 +671,7 @@ namespace BTool.Forms.Operation
       {
         try
         {
-          this.Invoke(new OadDownloadCompleteDelegate(this.OadDownloadComplete), new object[]{ status });
+          this.Invoke(new OadDownloadCompleteDelegate(this.OadDownloadComplete), new object[]{ success });
         }
         catch
         {
@@ -685,7 +685,7 @@ namespace BTool.Forms.Operation
       {
         string statusMsg = string.Empty;
 
-        if (status)
+        if (success)
         {         
           statusMsg = "OAD Download Successful";
           tbOadStatus.ForeColor = Color.Green;
