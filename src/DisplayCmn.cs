@@ -33,7 +33,7 @@ namespace BTool
         /// </summary>
         public string GetUnknownResultStr(Type typeEnum, string enumValStr)
         {
-            string str = "Unknown " + typeEnum.Name.ToString();
+            string str = "Unknown " + typeEnum.Name;
             if (!String.IsNullOrEmpty(enumValStr))
             {
                 str += " #" + enumValStr;
@@ -44,9 +44,7 @@ namespace BTool
         public string GetBitMaskNotSetStr(Type typeEnum)
         {
             // Starts with newLineSpacer, so the text begins on its own indented line.
-            string str = newLineSpacer + typeEnum.Name.ToString() + " Bit Mask Is Not Set";
-
-            return str;
+            return newLineSpacer + typeEnum.Name + " Bit Mask Is Not Set";
         }
 
         /// <summary>

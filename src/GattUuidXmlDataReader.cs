@@ -288,8 +288,7 @@ namespace BTool
 
                             // Color.FromName never throws; an unknown name gives a color whose
                             // ToKnownColor() is 0, and that is the check used below.
-                            Color clr = Color.FromArgb(0);
-                            clr = Color.FromName(fgColorNode[i].InnerText.Trim());
+                            Color clr = Color.FromName(fgColorNode[i].InnerText.Trim());
 
                             if (clr.ToKnownColor() == 0)
                             {
@@ -549,8 +548,6 @@ namespace BTool
         /// </summary>
         public bool InvalidStringLengthFound(string tagName, string invalidString, string xmlFileName, string callingModuleName)
         {
-            bool rc = false;
-
             string errMsg = "Invalid String Length In " + tagName + " String In XML File" + System.Environment.NewLine +
                 "Invalid = " + invalidString + System.Environment.NewLine +
                 "This String Must Be An Even Number Of Characters To Convert To Bytes" + System.Environment.NewLine;
@@ -558,7 +555,7 @@ namespace BTool
 
             msgBox.UserMsgBox(SharedObjects.mainWin, MsgBox.MsgTypes.Error, errMsg, callingModuleName);
 
-            return (rc);
+            return false;
         }
 
         /// <summary>
@@ -566,14 +563,12 @@ namespace BTool
         /// </summary>
         public bool InvalidTagStringFound(string tagName, string xmlFileName, string callingModuleName)
         {
-            bool rc = false;
-
             string errMsg = "Invalid " + tagName + " String In XML File" + System.Environment.NewLine + "This String Cannot Be Empty Or All White Space" + System.Environment.NewLine;
             errMsg = errMsg + "XML Filename = " + xmlFileName + System.Environment.NewLine;
 
             msgBox.UserMsgBox(SharedObjects.mainWin, MsgBox.MsgTypes.Error, errMsg, callingModuleName);
 
-            return (rc);
+            return false;
         }
     }
 }

@@ -719,7 +719,7 @@ namespace BTool
         /// </summary>
         public override string ToString()
         {
-            object evt = (object)hciLeExtEvent ?? (object)hciCommandCompleteEvent ?? (object)hciCommandStatusEvent ?? hCI_LE_GenericReportEvent;
+            object evt = hciLeExtEvent ?? hciCommandCompleteEvent ?? (object)hciCommandStatusEvent ?? hCI_LE_GenericReportEvent;
             if (evt == null)
             {
                 return "Event 0x" + rxDataIn.eventOpCode.ToString("X4") + " (raw, not decoded)";

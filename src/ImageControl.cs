@@ -79,7 +79,7 @@ namespace BTool
         GetStoredImagesInfoRsp= 0x11,
         ImageBlockWriteRsp    = 0x12,
       }
-    };
+    }
 
     /// <summary>
     /// Enable OAD Image Command Data: control

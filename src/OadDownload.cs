@@ -826,8 +826,7 @@ namespace BTool
                     Stop();
                 }
             };
-            GAP_Authenticate authReq = new GAP_Authenticate();
-            authReq = pairingInfo.Item1;
+            GAP_Authenticate authReq = pairingInfo.Item1;
             // The handle comes from the data length event, because the reconnected link may have a
             // handle different from the one the download started on.
             if (rspInfo.GetType() == typeof(LeSetDataLengthRsp.RspInfo))
@@ -1695,8 +1694,7 @@ namespace BTool
             gattReq.value = value;
             
             StartTimer(writeOperation);
-            bool success = devForm.sendCmds.Send(gattReq);
-            return (success);
+            return devForm.sendCmds.Send(gattReq);
         }
 
         private bool SendGAPEstablishLinkRequest(Operation myOperation, ConnectInfo myConnectInfo)
@@ -1717,8 +1715,7 @@ namespace BTool
                     if (devForm.pastPairingInfo.TryGetValue(connectInfo.bDA, out Tuple<GAP_Authenticate, string, GapAuthenticationCompleteRsp.RspInfo> pairingInfo) &&
                             pairingInfo.Item3.success)
                     {
-                        string str1 = string.Join(":", pairingInfo.Item3.bdAddr.Reverse().Select(x => x.ToString("X2")));
-                        leCreateConnectionReq.peerAddr = str1;
+                        leCreateConnectionReq.peerAddr = string.Join(":", pairingInfo.Item3.bdAddr.Reverse().Select(x => x.ToString("X2")));
                         leCreateConnectionReq.addrTypePeer = (HCICmds.GAP.AddrTypes)pairingInfo.Item3.addrType;
                     }
 
@@ -1740,8 +1737,7 @@ namespace BTool
                     if (devForm.pastPairingInfo.TryGetValue(connectInfo.bDA, out Tuple<GAP_Authenticate, string, GapAuthenticationCompleteRsp.RspInfo> pairingInfo) &&
                         pairingInfo.Item3.success)
                     {
-                        string str1 = string.Join(":", pairingInfo.Item3.bdAddr.Reverse().Select(x => x.ToString("X2")));
-                        connect_req.peerAddress = str1;
+                        connect_req.peerAddress = string.Join(":", pairingInfo.Item3.bdAddr.Reverse().Select(x => x.ToString("X2")));
                         connect_req.peerAddressType = pairingInfo.Item3.addrType;
                     }
 

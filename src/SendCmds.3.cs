@@ -45,7 +45,7 @@ namespace BTool
                             // The field order here is the wire layout. Reordering these writes
                             // changes the meaning of every byte after them.
                             streamWriter.Write((byte)obj.adType);
-                            streamWriter.Write((byte)obj.dataLen);
+                            streamWriter.Write(obj.dataLen);
                             streamWriter.Write(data);
 
 
@@ -878,7 +878,7 @@ namespace BTool
                         using (BinaryWriter streamWriter = new BinaryWriter(mStream))
                         {
                             streamWriter.Write((UInt16)obj.paramId);
-                            streamWriter.Write((byte)obj.length);
+                            streamWriter.Write(obj.length);
                             streamWriter.Write(data);
 
 

@@ -232,22 +232,20 @@ namespace BTool
                     using (BinaryWriter bwData = new BinaryWriter(aMS))
                     {
                         //Get OpCode Value
-                        ushort aOpCodeValue = 0;
                         string sOpCodeKey = obj.opCode.ToString();
                         try
                         {
                             // Base-16 parsing accepts an optional "0x" prefix and throws on bad
                             // digits or on values above 0xFFFF. On failure the user is shown the
                             // format, bldRc goes false and nothing is sent.
-                            aOpCodeValue = Convert.ToUInt16(sOpCodeKey, 16);
                             // opCodeValue must be set before SendCmd runs, because SendCmd reads
                             // the opcode back from this field by reflection.
-                            obj.opCodeValue = aOpCodeValue;
+                            obj.opCodeValue = Convert.ToUInt16(sOpCodeKey, 16);
                         }
                         catch (Exception exp)
                         {
                             string exMsg = "Invalid OpCode Entry" + Environment.NewLine +
-                                "'" + obj.opCode.ToString() + "'" + Environment.NewLine +
+                                "'" + obj.opCode + "'" + Environment.NewLine +
                                 "Format Is 0x0000" + Environment.NewLine +
                                 exp.Message + Environment.NewLine;
 
@@ -512,7 +510,6 @@ namespace BTool
             // The transmit thread sends from this queue. The bytes were copied with ToArray, so
             // later changes to the caller's list do not reach the queued command.
             devForm.threadMgr.txDataOut.dataQ.AddQTail(txObj);
-            return;
         }
 
         private bool SendCmd(object obj, List<byte> data, TxDataOut.CmdType cmdType)

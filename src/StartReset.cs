@@ -84,7 +84,7 @@ public void Load(ImageHdrMCUBoot imageHdr, Command command, OadAttrs.SecurityTyp
       BinaryWriter bwImageMem = new BinaryWriter(imageMem);
 
       // Only the command byte goes out; stored securityInfo is not written.
-      bwImageMem.Write((byte)startResetData.command);
+      bwImageMem.Write(startResetData.command);
 
       bwImageMem.Flush();
 

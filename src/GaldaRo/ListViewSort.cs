@@ -42,7 +42,7 @@ namespace GaldaRo
             }
 
             // Text is compared ignoring case, so "abc" and "ABC" tie.
-            compareResult = compareObj.Compare(((ListViewItem)listViewX).SubItems[sortColumn].Text, ((ListViewItem)listViewY).SubItems[sortColumn].Text);
+            compareResult = compareObj.Compare(listViewX.SubItems[sortColumn].Text, listViewY.SubItems[sortColumn].Text);
             
             // Calculate correct return value based on object comparison
             if (sortOrder == SortOrder.Ascending)

@@ -56,17 +56,16 @@ namespace BTool.Forms
             int top = 3;
             foreach (Setting setting in new Setting[] { minConnInt, maxConnInt, peripheralLatency, supervisionTimeout })
             {
-                Setting s = setting;
-                Controls.Add(new Label { Text = s.name + ":", Left = 5, Top = top + 3, Width = 170, TextAlign = System.Drawing.ContentAlignment.TopRight });
-                s.tbValue.Left = 180;
-                s.tbValue.Top = top;
-                s.tbValue.KeyPress += displayUtils.CheckNumericKeyPress;
-                s.tbValue.Validating += (sender, e) => SetValue(s, s.tbValue.Text);
-                s.lblMs.Left = 245;
-                s.lblMs.Top = top + 3;
-                Controls.Add(s.tbValue);
-                Controls.Add(s.lblMs);
-                s.Show();
+                Controls.Add(new Label { Text = setting.name + ":", Left = 5, Top = top + 3, Width = 170, TextAlign = System.Drawing.ContentAlignment.TopRight });
+                setting.tbValue.Left = 180;
+                setting.tbValue.Top = top;
+                setting.tbValue.KeyPress += displayUtils.CheckNumericKeyPress;
+                setting.tbValue.Validating += (sender, e) => SetValue(setting, setting.tbValue.Text);
+                setting.lblMs.Left = 245;
+                setting.lblMs.Top = top + 3;
+                Controls.Add(setting.tbValue);
+                Controls.Add(setting.lblMs);
+                setting.Show();
                 top += 24;
             }
         }

@@ -644,9 +644,6 @@ namespace BTool.Forms.Operation
         }
         catch
         {
-          if (this.InvokeRequired)
-          {
-          }
         }
       }
       else
@@ -675,10 +672,7 @@ namespace BTool.Forms.Operation
         }
         catch
         {
-          if (this.InvokeRequired)
-          {
-            //Remote device is probably disconnected and the main form is about to close
-          }
+          //Remote device is probably disconnected and the main form is about to close
         }
       }
       else
