@@ -7,7 +7,7 @@ namespace BTool
         /// <summary>
         /// Runtime value, overwritten from the XML file. The constants below hold its limits.
         /// </summary>
-        public static byte maxScanResponses = 20;
+        public static byte maxScanResponses = DefaultMaxScanResponses;
 
         // The following constants are derived from the CC2540, ota_common.h
         public const byte MinScanResponses = 0;                         // DEFAULT_MIN_OAD_SCANRES (0)
@@ -22,6 +22,6 @@ namespace BTool
         /// </summary>
         public const byte DefaultOtaMaxPduSize = 251;                 // DEFAULT_OTA_MAX_PDU_SIZE (251) for BLE 4.2.
                                                                         // 251 = MaxOtaMaxPduSize (255) - 4.
-        public static byte otaMaxPduSize = 251;
+        public static byte otaMaxPduSize = DefaultOtaMaxPduSize;
     }
 }

@@ -69,15 +69,13 @@ namespace BTool
 
                 tagField = "max_scan_responses";
 
-                // These limits and defaults repeat the values of the ConfigData constants; keep
-                // the two in step.
                 if ((rc = xmlDataReaderUtils.GetByte(xmlDocument, xmlFileName, intro + tagField,
-                    tagField, ref ConfigData.maxScanResponses, 0, 255, 20, moduleName)) == true)
+                    tagField, ref ConfigData.maxScanResponses, ConfigData.MinScanResponses, ConfigData.MaxScanResponses, ConfigData.DefaultMaxScanResponses, moduleName)) == true)
                 {
                     tagField = "ota_max_pdu_size";
 
                     rc = xmlDataReaderUtils.GetByte(xmlDocument, xmlFileName, intro + tagField,
-                    tagField, ref ConfigData.otaMaxPduSize, 27, 255, 251, moduleName);
+                    tagField, ref ConfigData.otaMaxPduSize, ConfigData.MinOtaMaxPduSize, ConfigData.MaxOtaMaxPduSize, ConfigData.DefaultOtaMaxPduSize, moduleName);
                 }
             }
             catch (Exception ex)

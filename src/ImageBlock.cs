@@ -20,7 +20,7 @@ namespace BTool
         {
             oadUtils = new OadUtils(deviceForm);
             charCfgInfo.uuid =
-                dataUtils.GetStringFromBytes(oadUtils.TiBaseUuid128Fwd(0xFFC2), string.Empty, false);
+                dataUtils.GetStringFromBytes(oadUtils.TiBaseUuid128Fwd((ushort)OadAttrInfo.ServiceDescUuid.Image_Block_UUID), string.Empty, false);
         }
 
         OadUtils oadUtils;

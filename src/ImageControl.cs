@@ -36,7 +36,7 @@ namespace BTool
 
       // initialize attribute info
       // - byte array to string in fwd byte order
-      charCfgInfo.uuid = dataUtils.GetStringFromBytes(oadUtils.TiBaseUuid128Fwd(0xFFC5), string.Empty, false);
+      charCfgInfo.uuid = dataUtils.GetStringFromBytes(oadUtils.TiBaseUuid128Fwd((ushort)OadAttrs.ServiceDescUuid.Image_Control_UUID), string.Empty, false);
     }
 
     /// <summary>

@@ -55,7 +55,7 @@ namespace BTool
                     {
                         // The opcode is written before the BinaryWriter is disposed, and the
                         // disposal flushes it into the MemoryStream before ToArray.
-                        bwMsg.Write((byte)0x01);
+                        bwMsg.Write((byte)ImageControl.Msg.Cmd.GetOadBlockSizeCmd);
                     }
 
                     // ToArray is called outside the inner using block because disposing the writer
@@ -117,7 +117,7 @@ namespace BTool
                 {
                     using (BinaryWriter bwMsg = new BinaryWriter(ms))
                     {
-                        bwMsg.Write((byte)0x02);
+                        bwMsg.Write((byte)ImageControl.Msg.Cmd.SetImageCountCmd);
                         bwMsg.Write(imageCount);
                     }
 
@@ -172,7 +172,7 @@ namespace BTool
                 {
                     using (BinaryWriter bwMsg = new BinaryWriter(ms))
                     {
-                        bwMsg.Write((byte)0x03);
+                        bwMsg.Write((byte)ImageControl.Msg.Cmd.StartOadCmd);
                     }
 
                     data = ms.ToArray();
@@ -229,7 +229,7 @@ namespace BTool
                 {
                     using (BinaryWriter bwMsg = new BinaryWriter(ms))
                     {
-                        bwMsg.Write((byte)0x04);
+                        bwMsg.Write((byte)ImageControl.Msg.Cmd.EnableOadImageCmd);
                         imageControlUtils.Write(bwMsg, cmdType, cmdData);
                     }
 
@@ -281,7 +281,7 @@ namespace BTool
                 {
                     using (BinaryWriter bwMsg = new BinaryWriter(ms))
                     {
-                        bwMsg.Write((byte)0x05);
+                        bwMsg.Write((byte)ImageControl.Msg.Cmd.CancelOadCmd);
                     }
 
                     data = ms.ToArray();
@@ -332,7 +332,7 @@ namespace BTool
                 {
                     using (BinaryWriter bwMsg = new BinaryWriter(ms))
                     {
-                        bwMsg.Write((byte)0x06);
+                        bwMsg.Write((byte)ImageControl.Msg.Cmd.DisableOadImageBlockCmd);
                     }
 
                     data = ms.ToArray();
@@ -383,7 +383,7 @@ namespace BTool
                 {
                     using (BinaryWriter bwMsg = new BinaryWriter(ms))
                     {
-                        bwMsg.Write((byte)0x07);
+                        bwMsg.Write((byte)ImageControl.Msg.Cmd.GetSoftwareVersionCmd);
                     }
 
                     data = ms.ToArray();
@@ -438,7 +438,7 @@ namespace BTool
                 {
                     using (BinaryWriter bwMsg = new BinaryWriter(ms))
                     {
-                        bwMsg.Write((byte)0x08);
+                        bwMsg.Write((byte)ImageControl.Msg.Cmd.GetOadImageStatusCmd);
                     }
 
                     data = ms.ToArray();
@@ -489,7 +489,7 @@ namespace BTool
                 {
                     using (BinaryWriter bwMsg = new BinaryWriter(ms))
                     {
-                        bwMsg.Write((byte)0x09);
+                        bwMsg.Write((byte)ImageControl.Msg.Cmd.GetProfileVersionCmd);
                     }
 
                     data = ms.ToArray();
@@ -540,7 +540,7 @@ namespace BTool
                 {
                     using (BinaryWriter bwMsg = new BinaryWriter(ms))
                     {
-                        bwMsg.Write((byte)0x10);
+                        bwMsg.Write((byte)ImageControl.Msg.Cmd.GetDeviceTypeCmd);
                     }
 
                     data = ms.ToArray();
@@ -594,7 +594,7 @@ namespace BTool
                 {
                     using (BinaryWriter bwMsg = new BinaryWriter(ms))
                     {
-                        bwMsg.Write((byte)0x11);
+                        bwMsg.Write((byte)ImageControl.Msg.Cmd.GetStoredImagesInfoCmd);
                         bwMsg.Write(imageInfoOptions);
                     }
 

@@ -18,7 +18,7 @@ namespace BTool
         /// A little-endian uint equal to this value in the first four bytes of the file marks an
         /// MCUBoot image; see AutoDetect.
         /// </summary>
-        const uint McuBootImageMagic = 0x96F3B83D;
+        internal const uint McuBootImageMagic = 0x96F3B83D;
         
         ImageHdrUtils imageHdrUtils;
 

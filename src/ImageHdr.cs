@@ -50,7 +50,7 @@ namespace BTool
         public class ImageInfo
         {
             // Copy Status : 1 byte
-            public byte copyStatus = 0xff;
+            public byte copyStatus = (byte)CopyStatus.No_Action_Needed;
 
             // Crc Status : 1 byte
             public byte crcStatus = (byte)CrcStatus.Not_Calculated_Yet;
@@ -152,7 +152,7 @@ namespace BTool
         {
             public byte segmentType = (byte)SegmentType.EndOfSegment;
             public uint payloadLength;
-            public ushort wirelessTech = 0x0001;
+            public ushort wirelessTech = (ushort)WirelessTech.BLE;
 
             public byte rfu = 0xff;
         }

@@ -421,7 +421,7 @@ namespace BTool
         {
             // Field order and widths must match Write exactly, since the lengths are derived from
             // Write. BinaryReader reads little-endian.
-            imageHdr.imageId = brImage.ReadBytes(8);
+            imageHdr.imageId = brImage.ReadBytes((int)ImageHdr.ImageIdLength);
             imageHdr.crc = brImage.ReadUInt32();
             imageHdr.bimVersion = brImage.ReadByte();
             imageHdr.metadataVersion = brImage.ReadByte();
@@ -445,7 +445,7 @@ namespace BTool
             const uint maxImageSize = 0x200000;
 
             imageHdr.ih_magic = brImage.ReadUInt32();
-            if (imageHdr.ih_magic != 0x96F3B83D)
+            if (imageHdr.ih_magic != ImageFile.McuBootImageMagic)
             {
                 throw new Exception("magic number is wrong");
             }
@@ -576,8 +576,8 @@ namespace BTool
         {
             securityInfo.signature.version = brImage.ReadByte();
             securityInfo.signature.timeStampCounter = brImage.ReadUInt32();
-            securityInfo.signature.signatureInfo.signerInfo = brImage.ReadBytes(8);
-            securityInfo.signature.signatureInfo.signature = brImage.ReadBytes(64);
+            securityInfo.signature.signatureInfo.signerInfo = brImage.ReadBytes((int)ImageHdr.SignerInfoLength);
+            securityInfo.signature.signatureInfo.signature = brImage.ReadBytes((int)ImageHdr.SignatureLength);
         }
 
 
@@ -1024,8 +1024,8 @@ namespace BTool
         {
             // Each nibble is printed as one decimal digit, so 0x12 major and 0x34 minor show as
             // "12.34". A nibble above 9 prints two digits, for example 0x1A gives "110".
-            return ((major & 0xF0) >> 4).ToString() + (major & 0x0F).ToString() + "."
-                + ((minor & 0xF0) >> 4).ToString() + (minor & 0x0F).ToString();
+            return ((major & ImageHdr.VersionInfo.UpperDigitMask) >> ImageHdr.VersionInfo.UpperDigitShift).ToString() + (major & ImageHdr.VersionInfo.LowerDigitMask).ToString() + "."
+                + ((minor & ImageHdr.VersionInfo.UpperDigitMask) >> ImageHdr.VersionInfo.UpperDigitShift).ToString() + (minor & ImageHdr.VersionInfo.LowerDigitMask).ToString();
         }
 
         public void DisplayWirelessTech(TextBox textBox, Label label, ushort wirelessTech)

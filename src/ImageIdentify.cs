@@ -39,7 +39,7 @@ namespace BTool
 
       // initialize attribute info
       // - byte array to string in fwd byte order
-      charCfgInfo.uuid = dataUtils.GetStringFromBytes(oadUtils.TiBaseUuid128Fwd(0xFFC1), string.Empty, false);
+      charCfgInfo.uuid = dataUtils.GetStringFromBytes(oadUtils.TiBaseUuid128Fwd((ushort)OadAttrs.ServiceDescUuid.Image_Identify_UUID), string.Empty, false);
     }
 
 

@@ -38,10 +38,10 @@ namespace BTool
         private bool downloadSuccess = false;
         private ushort connHandle;
         private bool externalFlash;
-        private int retries = 2;
+        private int retries = MaxRetries;
         private uint totalBlocks = 0;
         private ushort blockSize = 20; // bt4.0 BLE = 20, bt4.2 = 24 to 244;
-        private byte imageCount = 1;
+        private byte imageCount = DefaultImageCount;
         private IImage image;
         private bool oadIsRunning = false;
         private bool sendOadCancelCmd = false;
@@ -1474,7 +1474,7 @@ namespace BTool
                                     // Handle errors by using up to one image slot
                                     if (status != 0)
                                     {
-                                        imageCount = 1;
+                                        imageCount = DefaultImageCount;
                                     }
 
                                     SendStartOadCmd();
@@ -1591,12 +1591,12 @@ namespace BTool
                                 if (success)
                                 {
                                     // OAD_SUCCESS
-                                    if (blockWriteStatus == 0)
+                                    if (blockWriteStatus == (byte)ImageControl.Status.OAD_SUCCESS)
                                     {
                                         ImageBlockRsp(reqBlockNum);
                                     }
                                     // OAD_DL_COMPLETE
-                                    else if (blockWriteStatus == 14)
+                                    else if (blockWriteStatus == (byte)ImageControl.Status.OAD_DL_COMPLETE)
                                     {
                                         // The device has ended the session on its side, so a later
                                         // user cancel sends nothing.

@@ -66,21 +66,21 @@ namespace BTool
                                 case Characteristic.Searching:
                                     break;
                                 case Characteristic.Identify:
-                                    if (dataAttr.uuidHex == "2902")
+                                    if (dataAttr.uuidHex == OadAttrInfo.CharCfgUuid)
                                     {
                                         oadAttrInfo.imageIdentify.charCfgInfo.cfgHandle = dataAttr.handle;
                                         pendingChar = Characteristic.Searching;
                                     }
                                     break;
                                 case Characteristic.Block:
-                                    if (dataAttr.uuidHex == "2902")
+                                    if (dataAttr.uuidHex == OadAttrInfo.CharCfgUuid)
                                     {
                                         oadAttrInfo.imageBlock.charCfgInfo.cfgHandle = dataAttr.handle;
                                         pendingChar = Characteristic.Searching;
                                     }
                                     break;
                                 case Characteristic.Control:
-                                    if (dataAttr.uuidHex == "2902")
+                                    if (dataAttr.uuidHex == OadAttrInfo.CharCfgUuid)
                                     {
                                         oadAttrInfo.imageControl.charCfgInfo.cfgHandle = dataAttr.handle;
                                         pendingChar = Characteristic.Searching;

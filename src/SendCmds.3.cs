@@ -249,7 +249,7 @@ namespace BTool
                     using (BinaryWriter streamWriter = new BinaryWriter(mStream))
                     {
                         streamWriter.Write(obj.connHandle);
-                        byte[] passKeyValue = devUtils.String2Bytes_LSBMSB(obj.passKey, 255);                        ///...binary value ...must be 6
+                        byte[] passKeyValue = devUtils.String2Bytes_LSBMSB(obj.passKey, DeviceFormUtils.CharRadix);                        ///...binary value ...must be 6
                         // Any other length returns false without calling SendCmd. Unlike the
                         // address checks, no message box is shown here.
                         if (passKeyValue.Length == 6)                                                                ///...valid passcode values are # # # # # #

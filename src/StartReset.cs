@@ -33,7 +33,7 @@ namespace BTool
 
       // initialize attribute info
       // - byte array to string in fwd byte order
-      charCfgInfo.uuid = dataUtils.GetStringFromBytes(oadUtils.TiBaseUuid128Fwd(0xFFD1), string.Empty, false);
+      charCfgInfo.uuid = dataUtils.GetStringFromBytes(oadUtils.TiBaseUuid128Fwd((ushort)OadAttrs.ServiceDescUuid.Reset_Char_UUID), string.Empty, false);
     }
 
 

@@ -131,7 +131,7 @@ namespace BTool.Forms
             };
             foreach (ushort eventOpCode in eventOpCodes)
             {
-                SendTestEvent(0xFF, data, (byte)eventOpCode, (byte)(eventOpCode >> 8));
+                SendTestEvent(RxDataInThread.VendorEvent, data, (byte)eventOpCode, (byte)(eventOpCode >> 8));
             }
         }
 
@@ -139,7 +139,7 @@ namespace BTool.Forms
         {
             foreach (ushort cmdOpCode in new ushort[] { 0xFC01, 0xFD8A, 0xFE00, 0xFE31 })
             {
-                SendTestEvent(0xFF, data, 0x7F, 0x06, 0x00, (byte)cmdOpCode, (byte)(cmdOpCode >> 8));
+                SendTestEvent(RxDataInThread.VendorEvent, data, 0x7F, 0x06, 0x00, (byte)cmdOpCode, (byte)(cmdOpCode >> 8));
             }
         }
 
