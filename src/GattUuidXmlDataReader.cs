@@ -1,8 +1,6 @@
 using System;
-using System.Text;
 using System.Xml;
 using System.Drawing;
-using System.Resources;
 
 using GaldaRo;
 

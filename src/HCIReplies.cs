@@ -777,8 +777,3 @@ namespace BTool
         }
     }
 }
-
-// OadDownload.cs names this namespace in a using directive.
-namespace HCIReplies.HCI_LE_ExtEvent
-{
-}

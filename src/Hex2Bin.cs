@@ -2,8 +2,6 @@ using System;
 using System.IO;
 using System.Text;
 using GaldaRo;
-using I = System.Int32;
-using S = System.String;
 
 namespace BTool
 {
@@ -12,7 +10,7 @@ namespace BTool
   /// </summary>
   public class Hex2Bin
   {
-    private const S moduleName = "Hex2Bin";
+    private const string moduleName = "Hex2Bin";
 
     // LOKi and THOR memory address reserved (not downloadable by OAD)
     private const uint LOKI_THOR_CCFG_SECTION_ADDRESS = 0x4E020000;
@@ -24,12 +22,12 @@ namespace BTool
     public Hex2Bin() { }
 
     // merge data into image memory stream
-    public bool ToStream(S hexFilename, FileStream fsHexFile, ref Stream sBinImage)
+    public bool ToStream(string hexFilename, FileStream fsHexFile, ref Stream sBinImage)
     {
       bool success = false;
 
       // track the record being worked on
-      I recordNum = 1;
+      int recordNum = 1;
 
       try
       {
@@ -130,7 +128,7 @@ namespace BTool
 
                 // something isn't right, record type is unknown
                 default:
-                  S msg = "Error Converting Hex2Bin" + Environment.NewLine + "Unknown Record Type = " + record.recordType.ToString() + Environment.NewLine +
+                  string msg = "Error Converting Hex2Bin" + Environment.NewLine + "Unknown Record Type = " + record.recordType.ToString() + Environment.NewLine +
                           "Record Number = " + recordNum.ToString() + Environment.NewLine + "Filename = " + hexFilename + Environment.NewLine;
                   msgBox.UserMsgBox(SharedObjects.mainWin, MsgBox.MsgTypes.Error, msg, moduleName);
 
@@ -142,7 +140,7 @@ namespace BTool
             else
             {
               // something isn't right, data record must be processed
-              S msg = "Unexpected NULL Record" + Environment.NewLine +
+              string msg = "Unexpected NULL Record" + Environment.NewLine +
                       "Record Number = " + recordNum.ToString() + Environment.NewLine + "Filename = " + hexFilename + Environment.NewLine;
               msgBox.UserMsgBox(SharedObjects.mainWin, MsgBox.MsgTypes.Error, msg, moduleName);
 
@@ -159,7 +157,7 @@ namespace BTool
       }
       catch (Exception ex)
       {
-        S msg = "Error Converting Hex2Bin" + Environment.NewLine + ex.Message + Environment.NewLine + 
+        string msg = "Error Converting Hex2Bin" + Environment.NewLine + ex.Message + Environment.NewLine + 
                 "Record Number = " + recordNum.ToString() + Environment.NewLine + "Filename = " + hexFilename + Environment.NewLine;
         msgBox.UserMsgBox(SharedObjects.mainWin, MsgBox.MsgTypes.Error, msg, moduleName);
         success = false;
@@ -184,7 +182,7 @@ namespace BTool
     /// <summary>
     /// Returns false on a checksum mismatch, which is also shown to the user.
     /// </summary>
-    private bool ReadRecord(BinaryReader brHexFile, ref Record record, I recordNum)
+    private bool ReadRecord(BinaryReader brHexFile, ref Record record, int recordNum)
     {
       bool success = false;
 
@@ -208,7 +206,7 @@ namespace BTool
         record.data = new byte[record.count];
 
         // read the data, one byte (2 ASCII chars) at a time from the record
-        for (I i = 0; i < record.count; ++i)
+        for (int i = 0; i < record.count; ++i)
         {
           record.data[i] = Convert.ToByte(Encoding.ASCII.GetString(brHexFile.ReadBytes(RecordDataFieldWireLength)), 16);          
         }
@@ -218,7 +216,7 @@ namespace BTool
 
         // check the checksum
         byte checksum = (byte)(record.count + (byte)record.address + (byte)(record.address >> 8) + (byte)record.recordType);
-        for (I i = 0; i < record.count; ++i)
+        for (int i = 0; i < record.count; ++i)
         {
           checksum += record.data[i];
         }
@@ -226,7 +224,7 @@ namespace BTool
 
         if (record.checksum != checksum)
         {
-          S msg = "Checksum Error Reading Hex2Bin Record" + Environment.NewLine + "Read Checksum = 0x" + record.checksum.ToString("X2") + Environment.NewLine +
+          string msg = "Checksum Error Reading Hex2Bin Record" + Environment.NewLine + "Read Checksum = 0x" + record.checksum.ToString("X2") + Environment.NewLine +
                   "Expected Checksum = 0x" + checksum.ToString("X2") + Environment.NewLine + "Record Number = " + recordNum.ToString() + Environment.NewLine;
           msgBox.UserMsgBox(SharedObjects.mainWin, MsgBox.MsgTypes.Error, msg, moduleName);
         }
@@ -238,7 +236,7 @@ namespace BTool
       }
       catch (Exception ex)
       {
-        S msg = "Error Reading Hex2Bin Record" + Environment.NewLine + ex.Message + Environment.NewLine + "Record Number = " + recordNum.ToString() + Environment.NewLine;
+        string msg = "Error Reading Hex2Bin Record" + Environment.NewLine + ex.Message + Environment.NewLine + "Record Number = " + recordNum.ToString() + Environment.NewLine;
         msgBox.UserMsgBox(SharedObjects.mainWin, MsgBox.MsgTypes.Error, msg, moduleName);
       }
 

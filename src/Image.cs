@@ -1,13 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Windows.Forms;
-using System.Xml.Serialization;
-using BTool.Forms;
-using GaldaRo;
-using X = System.Console;
-using S = System.String;
-using I = System.Int32;
-using OadAttrs = BTool.OadAttrInfo;
 
 namespace BTool
 {

@@ -1,8 +1,5 @@
-using System.Windows.Forms;
 
 using GaldaRo;
-using OadUtils = BTool.OadUtils;
-using OadAttrInfo = BTool.OadAttrInfo;
 
 namespace BTool
 {

@@ -1,14 +1,6 @@
-using System;
-using System.Windows.Forms;
-using System.Xml.Serialization;
 using BTool.Forms;
 using GaldaRo;
 using OadAttrs = BTool.OadAttrInfo;
-using C = System.Console;
-using S = System.String;
-using I = System.Int32;
-using T = System.Type;
-using This = BTool.ImageControl;
 
 namespace BTool
 {

@@ -3,14 +3,12 @@ using System.IO;
 using System.Windows.Forms;
 using BTool.Forms;
 using GaldaRo;
-using I = System.Int32;
-using S = System.String;
 
 namespace BTool
 {
   public class ImageControlUtils
   {
-    private const S moduleName = "ImageControlUtils";
+    private const string moduleName = "ImageControlUtils";
 
     private DeviceForm devForm;
 
@@ -78,7 +76,7 @@ namespace BTool
     }
 
     // perform end of stream check
-    public bool CheckStreamEnd(Stream stream, Form form, S userMsg, S myModuleName)
+    public bool CheckStreamEnd(Stream stream, Form form, string userMsg, string myModuleName)
     {
       // A null stream counts as success, so only leftover bytes produce a warning.
       bool success = true;
@@ -89,7 +87,7 @@ namespace BTool
         if (stream.Position != stream.Length)
         {
           // message box
-          S msg = userMsg + Environment.NewLine + "Extra Unprocessed Bytes In Message Data" + Environment.NewLine +
+          string msg = userMsg + Environment.NewLine + "Extra Unprocessed Bytes In Message Data" + Environment.NewLine +
                   "Number of Bytes = " + (stream.Length - stream.Position).ToString() + Environment.NewLine;
 
           // message box

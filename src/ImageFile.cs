@@ -1,7 +1,5 @@
 using System;
 using System.IO;
-using System.Windows.Forms;
-using System.Windows;
 using GaldaRo;
 using BTool.Forms;
 

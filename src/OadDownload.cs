@@ -1,5 +1,3 @@
-using HCICmds;
-using HCICmds.ATT;
 using HCICmds.GAP;
 using System;
 using System.IO;
@@ -7,7 +5,6 @@ using System.Linq;
 using System.Threading;
 using GaldaRo;
 using BTool.Forms.Operation;
-using HCIReplies.HCI_LE_ExtEvent;
 
 namespace BTool
 {

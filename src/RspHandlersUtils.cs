@@ -1,4 +1,3 @@
-using System;
 using GaldaRo;
 
 namespace BTool

@@ -1,14 +1,10 @@
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using System.IO;
-using System.Windows.Forms;
 using GaldaRo;
-using BTool.Forms;
 using HCICmds.GAP;
 using HCICmds.GATT;
 using HCICmds;
-using HCICmds.Controller;
 namespace BTool
 {
     public partial class SendCmds

@@ -1,13 +1,7 @@
 using System;
 using System.Collections.Generic;
-using System.Windows.Forms;
 
 using System.IO;
-using System.Linq.Expressions;
-using Microsoft.Win32.SafeHandles;
-using System.Management;
-using System.IO.Pipes;
-using GaldaRo;
 
 namespace BTool
 {

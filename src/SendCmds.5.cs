@@ -1,10 +1,6 @@
 using System;
 using System.Collections.Generic;
-using System.Linq;
-using System.Windows;
-using System.Management;
 using System.IO;
-using System.IO.Ports;
 
 using GaldaRo;
 

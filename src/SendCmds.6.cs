@@ -5,8 +5,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq.Expressions;
-using System.Threading;
-using System.Windows.Forms;
 using GaldaRo;
 
 namespace BTool

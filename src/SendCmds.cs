@@ -1,16 +1,7 @@
 using System;
 using System.Collections.Generic;
-using System.Linq;
-using System.Threading;
 
 using System.IO;
-using System.Net.Sockets;
-using System.Management;
-using System.IO.Ports;
-using System.Windows.Forms;
-
-using BTool.Properties;
-using HCICmds;
 using HCICmds.HCIExt;
 using HCICmds.L2CAP;
 

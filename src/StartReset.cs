@@ -1,11 +1,7 @@
-using System;
 using System.IO;
-using BTool;
 using BTool.Forms;
 using OadAttrs = BTool.OadAttrInfo;
 using GaldaRo;
-using X = System.Console;
-using S = System.String;
 
 namespace BTool
 {

@@ -4,7 +4,6 @@ using System.Windows.Forms;
 
 using GaldaRo;
 
-using BTool;
 
 namespace BTool.Forms.Oad
 {

@@ -1,8 +1,5 @@
-using BTool;
 
 using System;
-using System.ComponentModel;
-using System.Drawing;
 using System.Windows.Forms;
 
 using GaldaRo;

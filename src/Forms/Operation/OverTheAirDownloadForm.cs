@@ -1,10 +1,7 @@
 using System;
-using System.Collections;
-using System.Collections.Generic;
 using System.IO;
 using System.Drawing;
 using System.Windows.Forms;
-using System.ComponentModel;
 using GaldaRo;
 
 using BTool.Oad;
