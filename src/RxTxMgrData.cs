@@ -1,17 +1,9 @@
 namespace BTool {
 	/// <summary>
-	/// A firmware image for over-the-air updates, with its size, bytes and format.
+	/// Pairs the inbound and outbound serial data records for one transfer.
 	/// </summary>
-	public interface IImage {
-		uint length { get; }
-
-		System.Collections.Generic.List<byte> oadImage { get; }
-
-		ImageType Type { get; }
-	}
-
-	public enum ImageType {
-		BIM = 0,
-		MCUBOOT = 1,
+	public struct RxTxMgrData {
+		public RxDataIn rxDataIn;
+		public TxDataOut txDataOut;
 	}
 }
