@@ -24,20 +24,5 @@ namespace BTool
         {
             GATT_WriteNoRsp = 0xFDB6,
         }
-
-        /// <summary>
-        /// ATT error codes.
-        /// </summary>
-        public enum BleAttEvents : byte
-        {
-            Authentication = 0x05,
-            Authorization = 0x08,
-        }
-
-        public enum OTA : ushort
-        {
-            Oad_Service_UUID = 0xFFC0,
-            StartReset_Service_UUID = 0xFFD0,
-        }
     }
 }

@@ -337,7 +337,7 @@ namespace BTool
 
                 handleDiscovery = HandleDiscovery.Reset;
                 devForm.threadMgr.rspDataIn.attFindByTypeValueRsp.AttFindByTypeValueRspCallback = AttFindByTypeValueRsp;
-                success = SendGATT_DiscPrimaryServiceByUUIDCmd((ushort)Ccodes.OTA.StartReset_Service_UUID, Operation.GATT_DiscPrimaryServiceByUUID_OadReset);
+                success = SendGATT_DiscPrimaryServiceByUUIDCmd((ushort)OadAttrInfo.ServiceDescUuid.Reset_Service_UUID, Operation.GATT_DiscPrimaryServiceByUUID_OadReset);
             }
             catch (Exception ex)
             {
@@ -361,7 +361,7 @@ namespace BTool
 
                 handleDiscovery = HandleDiscovery.Oad;
                 devForm.threadMgr.rspDataIn.attFindByTypeValueRsp.AttFindByTypeValueRspCallback = AttFindByTypeValueRsp;
-                success = SendGATT_DiscPrimaryServiceByUUIDCmd((ushort)Ccodes.OTA.Oad_Service_UUID, Operation.GATT_DiscPrimaryServiceByUUID_Image);
+                success = SendGATT_DiscPrimaryServiceByUUIDCmd((ushort)OadAttrInfo.ServiceDescUuid.Image_Service_UUID, Operation.GATT_DiscPrimaryServiceByUUID_Image);
             }
             catch (Exception ex)
             {
@@ -526,8 +526,8 @@ namespace BTool
             // longer reached.
             devForm.threadMgr.rspDataIn.attErrorRsp.AttErrorRspCallback = (rspInfo) =>
             {
-                if (rspInfo.aTT_ErrorRsp.errorCode == (byte)Ccodes.BleAttEvents.Authentication ||
-                    rspInfo.aTT_ErrorRsp.errorCode == (byte)Ccodes.BleAttEvents.Authorization)
+                if (rspInfo.aTT_ErrorRsp.errorCode == (byte)HCICmds.ATT.ErrorCodes.InsufficientAuthentication ||
+                    rspInfo.aTT_ErrorRsp.errorCode == (byte)HCICmds.ATT.ErrorCodes.InsufficientAuthorization)
                 {
                     extendedErrorMessage = "Pairing is Required";
                 }
@@ -661,8 +661,8 @@ namespace BTool
             devForm.threadMgr.rspDataIn.attWriteRsp.AttWriteRspCallback = ConfigureImageIdentifyRsp;
             devForm.threadMgr.rspDataIn.attErrorRsp.AttErrorRspCallback = (rspInfo) =>
             {
-                if (rspInfo.aTT_ErrorRsp.errorCode == (byte)Ccodes.BleAttEvents.Authentication ||
-                    rspInfo.aTT_ErrorRsp.errorCode == (byte)Ccodes.BleAttEvents.Authorization)
+                if (rspInfo.aTT_ErrorRsp.errorCode == (byte)HCICmds.ATT.ErrorCodes.InsufficientAuthentication ||
+                    rspInfo.aTT_ErrorRsp.errorCode == (byte)HCICmds.ATT.ErrorCodes.InsufficientAuthorization)
                 {
                     extendedErrorMessage = "Pairing is Required";
                 }
